@@ -231,7 +231,7 @@ public class BasePopUp2 : MonoBehaviour
                             texture = www.texture;
                         else
                             texture = www.textureNonReadable;
-                        texture.wrapMode = asset.warpMode == BasePageManager.WarpMode.Repeat
+                        texture.wrapMode = asset.warpMode == BasePageManager.WrapMode.Repeat
                             ? TextureWrapMode.Repeat
                             : TextureWrapMode.Clamp;
                         texture.filterMode = FilterMode.Bilinear;

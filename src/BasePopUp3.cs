@@ -215,7 +215,7 @@ public class BasePopUp3 : MonoBehaviour
                                 tex = www.texture;
                             else
                                 tex = www.textureNonReadable;
-                            tex.wrapMode = asset.warpMode == BasePageManager.MyTextureWrapMode.Clamp ? TextureWrapMode.Clamp : TextureWrapMode.Repeat;
+                            tex.wrapMode = asset.warpMode == BasePageManager.WrapMode.ClampToEdge ? TextureWrapMode.Clamp : TextureWrapMode.Repeat;
                             tex.filterMode = FilterMode.Bilinear;
                             loadedTexture2D[asset.path] = tex;
                             if (asset.type == BasePageManager.AssetType.Sprites)

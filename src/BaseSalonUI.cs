@@ -547,7 +547,7 @@ public class BaseSalonUI : BaseView
     }
 
     // 啟動/不啟動拖曳工具
-    protected void ActiveDragTool( Transform tool, bool active )
+    protected void ActiveDragTool( Transform tool, bool active = true )
     {
         if ( active )
         {
@@ -575,7 +575,7 @@ public class BaseSalonUI : BaseView
     }
 
     // 啟動/不啟動觸控工具
-    protected void ActiveTouchTool( Transform tool, bool active )
+    protected void ActiveTouchTool( Transform tool, bool active = true )
     {
         if ( active )
         {

@@ -22,6 +22,7 @@ public class GameConfig
     public enum Test
     {
         None = 0,
+        TEST01 = 2,
         UnlockAll = 1
     }
 

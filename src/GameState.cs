@@ -32,6 +32,7 @@ public class GameState
         Cotton = 0,
         Hard = 1,
         Soft = 2,
+        Hairstyle = 3,
     }
 
     /// <summary>

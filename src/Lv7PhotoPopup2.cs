@@ -57,7 +57,7 @@ public class Lv7PhotoPopup2 : BasePopUp
 
 		mask.color = new Color(0, 0, 0, 0);
 
-		if (animType == eAnimType.LR)
+		if (animType == AnimType.TopToCenter)
 		{
 			container.anchoredPosition = new Vector2(container.anchoredPosition.x, 1200);
 		}
@@ -66,7 +66,7 @@ public class Lv7PhotoPopup2 : BasePopUp
 			container.transform.localScale = Vector3.zero;
 		}
 
-		if (animType == eAnimType.LR)
+		if (animType == AnimType.TopToCenter)
 		{
 			yield return new WaitForSeconds(0);
 		}

@@ -40,14 +40,14 @@ public class PhotoPopUp : BasePopUp {
 		// World position saved here is later written back as localPosition in PreLoadComplete.
 		m_ContainerPos2 = container.position;
 		mask.color = new Color(0,0,0,0);
-		if(animType == ANIMTYPE.UP){
+		if(animType == AnimType.TopToCenter){
 			container.anchoredPosition = new Vector2(container.anchoredPosition.x, 1200);
 		}else{
 			container.localScale = Vector3.zero;
 		}
 
 		//等待打开动画
-		if(animType == ANIMTYPE.UP){
+		if(animType == AnimType.TopToCenter){
 			yield return new WaitForSeconds(0f);
 		}else{
 			yield return new WaitForSeconds(0f);

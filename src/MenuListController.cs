@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// The level's menu list; the managers read the finish button's position for the star effect.
+/// </summary>
+public class MenuListController : MonoBehaviour
+{
+    public Transform m_finishBtn;
+
+    public void ShowFinishBtn(bool show)
+    {
+        if (m_finishBtn != null)
+        {
+            m_finishBtn.gameObject.SetActive(show);
+        }
+    }
+}

@@ -1,0 +1,185 @@
+// Stands in for the studio framework's widgets: SpriteMask, Particle2DSystem, Particle2DUGUI, SpriteLayerInputManager, UITouchLock, UITouchScale, ToolIconButton, MoreGameButton, JumpingNumberTextController.
+using System;
+using System.Collections;
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.Events;
+
+// Clips sprites drawn with maskMaterials to maskSize (a rect in the mask's 0..1 space), passed to them as _MaskX/_MaskY/_MaskW/_MaskH.
+public class SpriteMask : MonoBehaviour
+{
+    public Material[] maskMaterials = new Material[0];
+    public Rect maskSize = new Rect(0, 0, 1, 1);
+
+    void LateUpdate()
+    {
+        foreach (var m in maskMaterials)
+            if (m) { m.SetFloat("_MaskX", maskSize.x); m.SetFloat("_MaskY", maskSize.y); m.SetFloat("_MaskW", maskSize.width); m.SetFloat("_MaskH", maskSize.height); }
+    }
+}
+
+// A burst that shows its object for duration seconds (no particles are drawn here).
+public class Particle2DSystem : MonoBehaviour
+{
+    public float duration = 1f;
+    public bool isPlaying { get; private set; }
+    float m_left;
+
+    public void Play()
+    {
+        gameObject.SetActive(true);
+        isPlaying = true;
+        m_left = duration;
+        foreach (var ps in GetComponentsInChildren<ParticleSystem>()) ps.Play();
+    }
+
+    public void Stop() => isPlaying = false;
+
+    void Update()
+    {
+        if (isPlaying && (m_left -= Time.deltaTime) <= 0) isPlaying = false;
+    }
+}
+
+public class Particle2DUGUI : Particle2DSystem { }
+
+// On a press, raycasts its layers at the pointer and sends OnClick(TouchEvent) to its own GameObject
+// with the topmost sprite object hit.
+public class SpriteLayerInputManager : MonoBehaviour
+{
+    public class TouchEvent
+    {
+        public GameObject pointerOnObject;
+        public Vector2 worldPosition;
+    }
+
+    public LayerMask layers = -1;
+
+    void Update()
+    {
+        if (!Input.GetMouseButtonDown(0)) return;
+        var w = UIHit.ToWorld(Input.mousePosition);
+        GameObject best = null;
+        int order = int.MinValue;
+        foreach (var h in Physics2D.RaycastAll(w, Vector2.zero, 0f, layers))
+        {
+            var r = h.collider.GetComponent<Renderer>();
+            int o = r ? r.sortingOrder : int.MinValue + 1;
+            if (best == null || o > order) { best = h.collider.gameObject; order = o; }
+        }
+        if (best) SendMessage("OnClick", new TouchEvent { pointerOnObject = best, worldPosition = w }, SendMessageOptions.DontRequireReceiver);
+    }
+}
+
+// A lock over a UI item: while locked a press on it raises onLockedClick; Unlock hides the lock.
+public class UITouchLock : MonoBehaviour
+{
+    public bool isLocked = true;
+    public GameObject lockIcon;
+    public UnityEvent onLockedClick = new UnityEvent();
+
+    public void Unlock() { isLocked = false; if (lockIcon) lockIcon.SetActive(false); }
+
+    void Update()
+    {
+        if (isLocked && Input.GetMouseButtonDown(0) && RectTransformUtility.RectangleContainsScreenPoint(transform as RectTransform, Input.mousePosition, null))
+            onLockedClick.Invoke();
+    }
+}
+
+// Shrinks its object while pressed and springs back on release.
+public class UITouchScale : MonoBehaviour
+{
+    public float pressScale = 0.9f;
+    public float duration = 0.1f;
+    Vector3 m_base;
+    bool m_down;
+
+    void Update()
+    {
+        if (!m_down && Input.GetMouseButtonDown(0) && RectTransformUtility.RectangleContainsScreenPoint(transform as RectTransform, Input.mousePosition, null))
+        {
+            m_down = true;
+            m_base = transform.localScale;
+            transform.DOScale(m_base * pressScale, duration);
+        }
+        else if (m_down && !Input.GetMouseButton(0)) Release();
+    }
+
+    void OnDisable() { if (m_down) Release(); }
+    void Release() { m_down = false; transform.DOKill(); transform.DOScale(m_base, duration); }
+}
+
+// A sidebar tool icon that may be locked (lockIcon shown); Unlock(anim) removes the lock, popping it when anim.
+public class ToolIconButton : MonoBehaviour
+{
+    public bool isLocked;
+    public GameObject lockIcon;
+
+    public void Unlock(bool anim)
+    {
+        isLocked = false;
+        if (!lockIcon) return;
+        if (!anim) { lockIcon.SetActive(false); return; }
+        lockIcon.transform.DOScale(0f, 0.3f).OnComplete(() => lockIcon.SetActive(false));
+    }
+}
+
+// A click (press and release on it: its Collider2D in the world, or its rect on the UI) asks PluginManager
+// for the more-games page and raises OnMouseClick.
+public class MoreGameButton : MonoBehaviour
+{
+    public UnityEvent OnMouseClick = new UnityEvent();
+    bool m_down;
+
+    bool Over()
+    {
+        Vector2 p = Input.mousePosition;
+        var c = GetComponent<Collider2D>();
+        if (c) return c.enabled && c.OverlapPoint(UIHit.ToWorld(p));
+        return RectTransformUtility.RectangleContainsScreenPoint(transform as RectTransform, p, null);
+    }
+
+    void Update()
+    {
+        if (Input.GetMouseButtonDown(0)) m_down = Over();
+        else if (m_down && Input.GetMouseButtonUp(0))
+        {
+            m_down = false;
+            if (!Over()) return;
+            PluginManager.Instance.moreGame.show(1);
+            OnMouseClick.Invoke();
+        }
+    }
+}
+
+// Counts number up or down to target over duration, and writes it to onChanged.
+public class JumpingNumberTextController : MonoBehaviour
+{
+    [Serializable] public class NumberEvent : UnityEvent<int> { }
+    public int number;
+    public int target = 100;
+    public float duration = 1f;
+    public NumberEvent onChanged = new NumberEvent();
+
+    // Jumps from 0 to target, as the photo's score does.
+    public void TestChange() { number = 0; JumpTo(target); }
+
+    public void JumpTo(int value)
+    {
+        StopAllCoroutines();
+        StartCoroutine(Jump(number, value));
+    }
+
+    IEnumerator Jump(int from, int to)
+    {
+        for (float t = 0; t < duration; t += Time.deltaTime)
+        {
+            number = (int)Mathf.Lerp(from, to, t / duration);
+            onChanged.Invoke(number);
+            yield return null;
+        }
+        number = to;
+        onChanged.Invoke(number);
+    }
+}

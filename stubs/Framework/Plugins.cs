@@ -71,6 +71,8 @@ public class PluginManager : MonoBehaviour
     }
 
     public bool CheckScreenAdIsShowed() => false;
+    public void AdNetworkShows(AdType type) => OnAdsShowHandler?.Invoke(type); // stand-in: an ad of this type goes up, as an ad network would put it (none does here unless a test calls this)
+    public void AdNetworkRemoves(AdType type) { OnAdsWillRemoveHandler?.Invoke(type); OnAdsRemoveHandler?.Invoke(type); } // stand-in: that ad goes away
 
     public void RemoveAllAds() => Debug.Log("PluginManager: RemoveAllAds");
 

@@ -214,8 +214,8 @@ internal class Coverage
     }
 }
 
-// Raises onStart as the drag starts (showing draggingTip and the tips of live targets), onHover as the drag target
-// enters one of the colliders (currentCollider set), and onEnd on release.
+// Raises onStart as the drag starts (showing draggingTip and the tips of live targets), onHover every frame the drag
+// target is over one of the colliders (currentCollider set), and onEnd on release.
 public class CollisionTriggerTool : BaseTool
 {
     [Serializable] public class ToolEvent : UnityEvent<CollisionTriggerTool> { }
@@ -241,7 +241,6 @@ public class CollisionTriggerTool : BaseTool
     internal override void OnToolMove(Vector2 world)
     {
         var c = ToolUtil.Over(colliders, world);
-        if (c == m_over) return;
         m_over = c;
         if (!c) return;
         currentCollider = c;

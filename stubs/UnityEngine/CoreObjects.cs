@@ -83,6 +83,7 @@ namespace UnityEngine
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var t in new[] { rc.m_Type0, rc.m_Type1 }) if (t != null && GetComponent(t) == null) AddComponent(t);
             var c = (Component)Activator.CreateInstance(type, true);
+            Serialized(c, 0);
             c.go = this; comps.Add(c);
             if (c is MonoBehaviour mb)
             {
@@ -90,6 +91,23 @@ namespace UnityEngine
                 if (IsLive && activeInHierarchy) Engine.Wake(mb);
             }
             return c;
+        }
+        // Unity's serializer gives a component's serialized fields empty values, never null: strings,
+        // arrays, lists, events and [Serializable] classes (what a scene or prefab holds).
+        static void Serialized(object o, int depth)
+        {
+            for (var t = o.GetType(); t != null && t != typeof(Component) && t != typeof(object); t = t.BaseType)
+                foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    if (f.GetValue(o) != null || f.IsNotSerialized || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
+                    var ft = f.FieldType;
+                    object v = ft == typeof(string) ? "" : ft.IsArray && ft.GetArrayRank() == 1 ? Array.CreateInstance(ft.GetElementType(), 0)
+                        : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(ft)
+                        : !typeof(Object).IsAssignableFrom(ft) && ft.IsClass && !ft.IsAbstract && !typeof(Delegate).IsAssignableFrom(ft) && (ft.IsSerializable || typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(ft)) && depth < 4 && ft.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(ft) : null;
+                    if (v == null) continue;
+                    f.SetValue(o, v);
+                    if (!(v is string) && !(v is Array) && !(v is System.Collections.IList)) Serialized(v, depth + 1);
+                }
         }
         void ToRect()
         {

@@ -64,8 +64,8 @@ public abstract class GameTest : IDisposable
     protected static GameObject Prefab(string path, Action<GameObject> build)
     {
         var go = new GameObject(path, typeof(RectTransform));
-        build(go);
         Resources.Register(path, go);
+        build(go);
         return go;
     }
 

@@ -37,7 +37,25 @@ public abstract class GameTest : IDisposable
             statics = types.SelectMany(t => t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
                 .Where(f => !f.IsLiteral && !f.IsInitOnly).Select(f => (f, f.GetValue(null))).ToArray();
         }
-        foreach (var (f, v) in statics) f.SetValue(null, v);
+        foreach (var (f, v) in statics) f.SetValue(null, Fresh(v));
+    }
+
+    // A list or dictionary that the game fills goes back to a new copy of its first contents.
+    static object Fresh(object v)
+    {
+        if (v is System.Collections.IList l && !(v is Array))
+        {
+            var n = (System.Collections.IList)Activator.CreateInstance(v.GetType());
+            foreach (var x in l) n.Add(x);
+            return n;
+        }
+        if (v is System.Collections.IDictionary d)
+        {
+            var n = (System.Collections.IDictionary)Activator.CreateInstance(v.GetType());
+            foreach (System.Collections.DictionaryEntry e in d) n.Add(e.Key, e.Value);
+            return n;
+        }
+        return v;
     }
 
     protected static GameObject Go(string name, Transform parent = null, string tag = null)

@@ -25,6 +25,7 @@ public class Lv7PhotoPopUp : BasePopupGame
     protected override void InitGame()
     {
         m_bg.sprite = loadedSprite["Lv7/photo/bg.png"];
+        m_modelIcon.sprite = m_modelIconSprite;
     }
 
     protected override void StartGame()

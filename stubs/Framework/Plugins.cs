@@ -116,10 +116,12 @@ public class PluginManager : MonoBehaviour
         return true;
     }
 
+    public bool permissionRefused; // stand-in: a test sets it so the device refuses a permission request
     public void RequestPermission()
     {
-        Debug.Log("PluginManager: RequestPermission (granted)");
-        NextFrame(() => OnPermissionAction?.Invoke(true, "granted"));
+        bool granted = !permissionRefused;
+        Debug.Log("PluginManager: RequestPermission (" + (granted ? "granted" : "refused") + ")");
+        NextFrame(() => OnPermissionAction?.Invoke(granted, granted ? "granted" : "refused"));
     }
 
     public void QuitGame()
@@ -131,7 +133,8 @@ public class PluginManager : MonoBehaviour
     public class InternalSDK
     {
         public void rateUs() => Debug.Log("PluginManager: rateUs");
-        public void popAlertDialog(string message) => Debug.Log("PluginManager: alert \"" + message + "\"");
+        public readonly List<string> alerts = new List<string>(); // stand-in: every alert shown, in order
+        public void popAlertDialog(string message) { alerts.Add(message); Debug.Log("PluginManager: alert \"" + message + "\""); }
     }
 
     public class SharePlugin

@@ -8,23 +8,8 @@ using Xunit;
 
 // Lv1 (hair salon) on the salon level frame: the scene, its tools and the prefabs its jobs load.
 // No main camera, so UI world space, sprite world space and screen pixels coincide.
-public class Lv1Tests : GameTest, System.IDisposable
+public class Lv1Tests : GameTest
 {
-    readonly List<string> m_art = new List<string>();
-    void System.IDisposable.Dispose() { foreach (var f in m_art) File.Delete(f); Dispose(); }
-
-    // Art the build's StreamingAssets holds (a popup's own loader stores only files that load), removed after the test.
-    void Art(IEnumerable<string> paths)
-    {
-        foreach (var path in paths)
-        {
-            var f = Path.Combine(System.AppContext.BaseDirectory, "StreamingAssets", path);
-            if (File.Exists(f)) continue;
-            Directory.CreateDirectory(Path.GetDirectoryName(f));
-            File.WriteAllBytes(f, new Texture2D(4, 4).EncodeToPNG());
-            m_art.Add(f);
-        }
-    }
     static readonly string[] SceneImages = { "Lv1/bg.png", "Lv1/spa/dirty.png", "Lv1/spa/water.png", "Lv1/spa/hairconditioner.png", "Model/half/hair0.png", "Lv1/spa/wethair1.png", "Lv1/spa/wethair2.png" };
     static readonly Vector2 Head = new Vector2(400, 400);
     static readonly Color Grey = new Color(0.47058824f, 0.47058824f, 0.47058824f, 1f);
@@ -90,7 +75,6 @@ public class Lv1Tests : GameTest, System.IDisposable
         p.m_title = im[0]; p.m_hair1 = im[1]; p.m_hair2 = im[2]; p.m_hair3 = im[3]; p.m_hair4 = im[4]; p.m_hair5 = im[5]; p.m_hair6 = im[6]; p.m_hair7 = im[7]; p.m_hair8 = im[8];
         for (int i = 1; i <= 8; i++) Rect(i.ToString(), p.m_scrollIcons2);
         var art = new[] { "Lv1/popup/selecthair.png" }.Concat(Enumerable.Range(1, 8).Select(i => $"Lv1/popup/hair{i}.png")).ToArray();
-        Art(art);
         p.preLoadTextures = Assets(art);
     }
 

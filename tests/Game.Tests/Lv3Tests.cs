@@ -6,24 +6,8 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 
-public class Lv3Tests : GameTest, System.IDisposable
+public class Lv3Tests : GameTest
 {
-    readonly List<string> m_art = new List<string>();
-    void System.IDisposable.Dispose() { foreach (var f in m_art) File.Delete(f); Dispose(); }
-
-    // Art the build's StreamingAssets holds (a popup's own loader stores only files that load), removed after the test.
-    void Art(params string[] paths)
-    {
-        foreach (var path in paths)
-        {
-            var f = Path.Combine(System.AppContext.BaseDirectory, "StreamingAssets", path);
-            if (File.Exists(f)) continue;
-            Directory.CreateDirectory(Path.GetDirectoryName(f));
-            File.WriteAllBytes(f, new Texture2D(4, 4).EncodeToPNG());
-            m_art.Add(f);
-        }
-    }
-
     static readonly Color Grey = new Color(0.47058824f, 0.47058824f, 0.47058824f, 1f);
     static readonly BasePageManager.AssetPath Streaming = BasePageManager.AssetPath.StreamingAssets;
 
@@ -188,7 +172,6 @@ public class Lv3Tests : GameTest, System.IDisposable
     EyeMakeupPopGame OpenEyePopup(Scene s)
     {
         const string mc = "MC/EyeMakeupPopGame/";
-        Art(mc + "eyeshadow/1.png", mc + "model/model1.png", mc + "model/brow1.png", mc + "eyeball/2.png", mc + "eyeshadow/3.png", mc + "eyelash/1.png");
         Prefab("EyeMakeupPopGame", g =>
         {
             var p = g.AddComponent<EyeMakeupPopGame>(); PopupParts(p, g);
@@ -285,7 +268,6 @@ public class Lv3Tests : GameTest, System.IDisposable
     public void NecklacePopupTypeClothAndLaserWipesThenGemSideGemAndRopeAndOnCloseTheNecklaceMovesIntoTheScene()
     {
         var s = Lv3(); Run(2.5f);
-        Art("Lv3/popup/zhubaoshi/2.png", "Lv3/popup/fubaoshi/1.png", "Lv3/popup/shengzi1/3.png");
         Prefab("Lv3PopupGame", g =>
         {
             var p = g.AddComponent<Lv3PopupGameController>(); PopupParts(p, g);

@@ -7,33 +7,8 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 
-public class Lv5Tests : GameTest, System.IDisposable
+public class Lv5Tests : GameTest
 {
-    readonly List<string> m_art = new List<string>();
-    void System.IDisposable.Dispose() { foreach (var f in m_art) File.Delete(f); Dispose(); }
-
-    // Art the build's StreamingAssets holds (a popup's own loader stores only files that load), removed after the test.
-    void Art(params string[] paths)
-    {
-        foreach (var path in paths)
-        {
-            var f = Path.Combine(System.AppContext.BaseDirectory, "StreamingAssets", path);
-            if (File.Exists(f)) continue;
-            Directory.CreateDirectory(Path.GetDirectoryName(f));
-            File.WriteAllBytes(f, new Texture2D(4, 4).EncodeToPNG());
-            m_art.Add(f);
-        }
-    }
-
-    // A prefab registered before its scripts are added, so they wake only in the copy.
-    static GameObject Template(string path, System.Action<GameObject> build)
-    {
-        var go = new GameObject(path, typeof(RectTransform));
-        Resources.Register(path, go);
-        build(go);
-        return go;
-    }
-
     static BasePageManager.Asset[] Streaming(params string[] paths) =>
         paths.Select(p => new BasePageManager.Asset { path = p, folder = BasePageManager.AssetPath.StreamingAssets }).ToArray();
     static RectTransform Bar(string name, Transform parent, params string[] icons) { var b = Rect(name, parent); foreach (var i in icons) Rect(i, b); return b; }
@@ -49,9 +24,9 @@ public class Lv5Tests : GameTest, System.IDisposable
         GameDataManager.Instance.modelIndex = model;
         Go("Main Camera", null, "MainCamera").AddComponent<Camera>().transform.position = new Vector3(0, 0, -10);
         var canvas = Canvas();
-        Template("Tick", g => { });
-        Template("BlockLayer2", g => g.AddComponent<BlockLayer>());
-        Template("SceneLocked", g => g.AddComponent<ScenLockedController>().enabled = false); // the lock overlay itself belongs to the shared frame
+        Prefab("Tick", g => { });
+        Prefab("BlockLayer2", g => g.AddComponent<BlockLayer>());
+        Prefab("SceneLocked", g => g.AddComponent<ScenLockedController>().enabled = false); // the lock overlay itself belongs to the shared frame
 
         var s = new Scene();
         var view = s.view = Add<Lv5ViewController>("View");
@@ -151,8 +126,7 @@ public class Lv5Tests : GameTest, System.IDisposable
     // The bag popup prefab: its backdrop art, the bag (base, paint canvas, pattern, sticker, cover, shadow) and the four icon bars.
     void BagPopupPrefab()
     {
-        Art("Lv5/popup/bg.png", "Lv5/popup/shader.png", "Lv5/popup/shadow.png", "Lv5/popup/pattern/1.png", "Lv5/popup/decoration/1.png");
-        Template("Lv5PopupGame", g =>
+        Prefab("Lv5PopupGame", g =>
         {
             var p = g.AddComponent<Lv5PopupGame>();
             p.mask = Rect("Mask", g.transform).gameObject.AddComponent<Image>();

@@ -7,33 +7,8 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 
-public class Lv67Tests : GameTest, System.IDisposable
+public class Lv67Tests : GameTest
 {
-    readonly List<string> m_art = new List<string>();
-    void System.IDisposable.Dispose() { foreach (var f in m_art) File.Delete(f); Dispose(); }
-
-    // Art the build's StreamingAssets holds (a popup's own loader stores only files that load), removed after the test.
-    void Art(params string[] paths)
-    {
-        foreach (var path in paths)
-        {
-            var f = Path.Combine(System.AppContext.BaseDirectory, "StreamingAssets", path);
-            if (File.Exists(f)) continue;
-            Directory.CreateDirectory(Path.GetDirectoryName(f));
-            File.WriteAllBytes(f, new Texture2D(4, 4).EncodeToPNG());
-            m_art.Add(f);
-        }
-    }
-
-    // A prefab registered before its scripts are added, so they wake only in the copy.
-    static GameObject Template(string path, System.Action<GameObject> build)
-    {
-        var go = new GameObject(path, typeof(RectTransform));
-        Resources.Register(path, go);
-        build(go);
-        return go;
-    }
-
     static T Popup<T>(GameObject g, params string[] art) where T : BasePopUp
     {
         var p = g.AddComponent<T>();
@@ -61,10 +36,10 @@ public class Lv67Tests : GameTest, System.IDisposable
     static void Common()
     {
         Canvas();
-        Template("Tick", g => { });
-        Template("BlockLayer2", g => g.AddComponent<BlockLayer>());
-        Template("SceneLocked", g => g.AddComponent<ScenLockedController>().enabled = false); // the lock overlay itself belongs to the shared frame
-        Template("RateUsPopUp", g => g.AddComponent<RateUsPopUp>().enabled = false); // the rating popup itself belongs to the shared frame
+        Prefab("Tick", g => { });
+        Prefab("BlockLayer2", g => g.AddComponent<BlockLayer>());
+        Prefab("SceneLocked", g => g.AddComponent<ScenLockedController>().enabled = false); // the lock overlay itself belongs to the shared frame
+        Prefab("RateUsPopUp", g => g.AddComponent<RateUsPopUp>().enabled = false); // the rating popup itself belongs to the shared frame
     }
 
     // ---------------- Lv6 ----------------
@@ -93,7 +68,7 @@ public class Lv67Tests : GameTest, System.IDisposable
         GameDataManager.Instance.modelIndex = model;
         Common();
         var canvas = Canvas();
-        Template("Lv6PopupGame", g => Popup<Lv6PopupGameController>(g));
+        Prefab("Lv6PopupGame", g => Popup<Lv6PopupGameController>(g));
         var s = new Lv6();
         var view = s.view = Add<Lv6ViewController>("View");
         var ui = s.ui = Add<Lv6UIController>("UI", canvas);
@@ -261,16 +236,14 @@ public class Lv67Tests : GameTest, System.IDisposable
         Go("Main Camera", null, "MainCamera").AddComponent<Camera>().transform.position = new Vector3(0, 0, -10);
         Common();
         var canvas = Canvas();
-        Art("Lv7/select/wenzi.png", "Lv7/select/icon_bg_1.png", "Lv7/select/icon_bg_2.png", "Lv7/select/icon_bg_3.png", "Lv7/photo/bg.png",
-            "Lv7/sms/bg.png", "Lv7/sms/text1.png", "Lv7/sms/text2.png", "Lv7/sms/text3.png");
-        Template("Lv7SelectBgPopup", g =>
+        Prefab("Lv7SelectBgPopup", g =>
         {
             var p = Popup<Lv7SelectBgPopup>(g, "Lv7/select/wenzi.png", "Lv7/select/icon_bg_1.png", "Lv7/select/icon_bg_2.png", "Lv7/select/icon_bg_3.png");
             var c = p.container;
             p.m_title = Img("Title", c); p.m_bg1 = Img("1", c); p.m_bg2 = Img("2", c); p.m_bg3 = Img("3", c);
             p.m_bg11 = Img("Big1", c); p.m_bg21 = Img("Big2", c); p.m_bg31 = Img("Big3", c);
         });
-        Template("Lv7PhotoPopUp", g =>
+        Prefab("Lv7PhotoPopUp", g =>
         {
             var p = Popup<Lv7PhotoPopUp>(g, "Lv7/photo/bg.png");
             var c = p.container;
@@ -280,7 +253,7 @@ public class Lv67Tests : GameTest, System.IDisposable
             p.m_dianzhanTranstrom = Rect("Dianzan", c); p.m_dianzhanTranstrom.gameObject.SetActive(false);
             p.m_btnTryMore = Rect("TryMore", c); p.m_btnPost = Rect("Post", c);
         });
-        Template("Lv7SMSPopup", g =>
+        Prefab("Lv7SMSPopup", g =>
         {
             var p = Popup<Lv7SMSPopup>(g, "Lv7/sms/bg.png", "Lv7/sms/text1.png", "Lv7/sms/text2.png", "Lv7/sms/text3.png");
             var c = p.container;

@@ -295,54 +295,41 @@ public class SpriteCollisionTriggerTool : BaseTool
     }
 }
 
-// Foam builds where the drag target passes over area; toolProgress is the covered share, complete at addFoamCompleteRate.
-public class FoamTool : BaseTool
+// Foam (and its clean) marks area where the drag target passes; toolProgress is the covered share, complete at Rate.
+public abstract class CoverTool<T> : BaseTool where T : CoverTool<T>
 {
-    [Serializable] public class ToolEvent : UnityEvent<FoamTool> { }
+    [Serializable] public class ToolEvent : UnityEvent<T> { }
     public Transform area;
     public float brushSize = 0.2f;
-    public float addFoamCompleteRate = 0.8f;
     public float toolProgress;
     public ToolEvent onStart = new ToolEvent(), onProgress = new ToolEvent(), onComplete = new ToolEvent(), onEnd = new ToolEvent();
     readonly Coverage m_cover = new Coverage();
     bool m_done;
+    protected abstract float Rate { get; }
 
-    internal override void OnToolStart() => onStart.Invoke(this);
-    internal override void OnToolEnd() => onEnd.Invoke(this);
+    internal override void OnToolStart() => onStart.Invoke((T)this);
+    internal override void OnToolEnd() => onEnd.Invoke((T)this);
     internal override void OnToolMove(Vector2 world)
     {
         float before = toolProgress;
         if (!m_cover.Mark(ToolUtil.WorldRect(area), world, brushSize)) return;
         toolProgress = m_cover.Progress;
-        int g = Grow(before, toolProgress, addFoamCompleteRate, ref m_done);
-        if (g > 0) onProgress.Invoke(this);
-        if (g == 2) onComplete.Invoke(this);
+        int g = Grow(before, toolProgress, Rate, ref m_done);
+        if (g > 0) onProgress.Invoke((T)this);
+        if (g == 2) onComplete.Invoke((T)this);
     }
 }
 
-// Cleans area where the drag target passes; toolProgress is the cleaned share, complete at completeRate.
-public class FoamCleanTool : BaseTool
+public class FoamTool : CoverTool<FoamTool>
 {
-    [Serializable] public class ToolEvent : UnityEvent<FoamCleanTool> { }
-    public Transform area;
-    public float brushSize = 0.2f;
-    public float completeRate = 0.8f;
-    public float toolProgress;
-    public ToolEvent onStart = new ToolEvent(), onProgress = new ToolEvent(), onComplete = new ToolEvent(), onEnd = new ToolEvent();
-    readonly Coverage m_cover = new Coverage();
-    bool m_done;
+    public float addFoamCompleteRate = 0.8f;
+    protected override float Rate => addFoamCompleteRate;
+}
 
-    internal override void OnToolStart() => onStart.Invoke(this);
-    internal override void OnToolEnd() => onEnd.Invoke(this);
-    internal override void OnToolMove(Vector2 world)
-    {
-        float before = toolProgress;
-        if (!m_cover.Mark(ToolUtil.WorldRect(area), world, brushSize)) return;
-        toolProgress = m_cover.Progress;
-        int g = Grow(before, toolProgress, completeRate, ref m_done);
-        if (g > 0) onProgress.Invoke(this);
-        if (g == 2) onComplete.Invoke(this);
-    }
+public class FoamCleanTool : CoverTool<FoamCleanTool>
+{
+    public float completeRate = 0.8f;
+    protected override float Rate => completeRate;
 }
 
 // Scribbles onto its checker's area (its painter when it has one); complete when check.Progress reaches completeRate.

@@ -8,9 +8,6 @@ using DG.Tweening.Core;
 
 namespace DG.Tweening.Core
 {
-    public delegate T DOGetter<out T>();
-    public delegate void DOSetter<in T>(T pNewValue);
-
     public class WaitForCompletion : UnityEngine.CustomYieldInstruction
     {
         readonly Tween t;
@@ -23,13 +20,12 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum LoopType { Restart, Yoyo, Incremental }
+    public enum LoopType { Restart, Yoyo }
 
     public enum Ease
     {
-        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, InQuart, OutQuart, InOutQuart,
-        InQuint, OutQuint, InOutQuint, InExpo, OutExpo, InOutExpo, InCirc, OutCirc, InOutCirc, InElastic, OutElastic, InOutElastic,
-        InBack, OutBack, InOutBack, InBounce, OutBounce, InOutBounce
+        Linear = 1, InSine = 2, OutSine = 3, OutQuad = 6, OutCubic = 9, OutQuart = 12,
+        InBack = 26, OutBack = 27, InOutBack = 28, OutBounce = 30
     }
 
     static class Eases
@@ -190,7 +186,6 @@ namespace DG.Tweening
         public Sequence Join(Tween t) => Add(lastInsert, t, null);
         public Sequence Insert(float atPosition, Tween t) => Add(atPosition, t, null);
         public Sequence AppendCallback(TweenCallback callback) => Add(duration, null, callback);
-        public Sequence InsertCallback(float atPosition, TweenCallback callback) => Add(atPosition, null, callback);
         public Sequence AppendInterval(float interval) { lastInsert = duration; duration += interval; return this; }
 
         internal override void OnStartup() { items = items.OrderBy(i => i.at).ToList(); }
@@ -231,8 +226,6 @@ namespace DG.Tweening
         internal static Ease defaultEaseType = Ease.OutQuad;
 
         public static Sequence Sequence() => new Sequence();
-        public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) => Make(null, () => getter(), v => setter(v), endValue, duration, (a, b, f) => a + (b - a) * f, (a, b) => a + b);
-        public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration) => Make(null, () => getter(), v => setter(v), endValue, duration, Vector3.LerpUnclamped, (a, b) => a + b);
 
         // Kills the running tweens whose target or id is the given object; returns how many.
         public static int Kill(object targetOrId, bool complete = false)
@@ -242,7 +235,6 @@ namespace DG.Tweening
             foreach (var t in hit) t.Kill(complete);
             return hit.Count;
         }
-        public static int KillAll(bool complete = false) { var all = tweens.ToList(); foreach (var t in all) t.Kill(complete); return all.Count; }
 
         internal static void StandInUpdate(float dt) // stand-in: Engine.Step calls it with the unscaled frame time
         {
@@ -285,15 +277,8 @@ namespace DG.Tweening
             S(t, x => { if (x.parent == null) { x.loops = loops < -1 ? -1 : loops == 0 ? 1 : loops; x.loopType = loopType; } });
         public static T SetDelay<T>(this T t, float delay) where T : Tween => S(t, x => { if (x.parent == null && !x.started) x.delay = x.delayLeft = delay; });
         public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween => S(t, x => x.autoKill = autoKillOnCompletion);
-        public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween => S(t, x => x.relative = isRelative);
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween => S(t, x => x.independent = isIndependentUpdate);
-        public static T SetId<T>(this T t, object id) where T : Tween => S(t, x => x.id = id);
         public static T SetTarget<T>(this T t, object target) where T : Tween => S(t, x => x.target = target);
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween => S(t, x => x.onStart = action);
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween => S(t, x => x.onUpdate = action);
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween => S(t, x => x.onStepComplete = action);
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween => S(t, x => x.onComplete = action);
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween => S(t, x => x.onKill = action);
     }
 
     // Control methods are extensions, as in DOTween, so calling them on a null tween does nothing.
@@ -321,10 +306,6 @@ namespace DG.Tweening
             t.delayLeft = includeDelay ? t.delay : 0;
             t.playing = true;
         }
-        public static bool IsActive(this Tween t) => t != null && t.Root.active;
-        public static bool IsPlaying(this Tween t) => Ok(t) && t.playing && !t.isComplete;
-        public static bool IsComplete(this Tween t) => t != null && t.isComplete;
-        public static float Duration(this Tween t, bool includeLoops = true) => t == null ? 0 : includeLoops ? t.Full : t.duration;
         public static CustomYieldInstruction WaitForCompletion(this Tween t) => new WaitForCompletion(t);
     }
 

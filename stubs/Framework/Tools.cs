@@ -14,8 +14,6 @@ public class UGUIDrag : MonoBehaviour
     internal static UGUIDrag s_dragging;
     public Transform dragTarget;
     public bool canDrag = true;
-    public bool backOnRelease = true;
-    public float backDuration = 0.3f;
     public event Action<UGUIDrag> OnTweenOverAction;
     public event Action<UGUIDrag, PointerEventData> OnBeginDragAction, OnEndDragAction;
     public bool isDragging { get; private set; }
@@ -62,7 +60,7 @@ public class UGUIDrag : MonoBehaviour
         {
             Stop();
             OnEndDragAction?.Invoke(this, Event(p));
-            if (backOnRelease) BackPosition();
+            BackPosition();
         }
     }
 
@@ -77,7 +75,7 @@ public class UGUIDrag : MonoBehaviour
         var t = Target;
         t.DOKill();
         if (!m_away) m_home = t.localPosition;
-        t.DOLocalMove(m_home, backDuration).OnComplete(() => { m_away = false; OnTweenOverAction?.Invoke(this); });
+        t.DOLocalMove(m_home, 0.3f).OnComplete(() => { m_away = false; OnTweenOverAction?.Invoke(this); });
     }
 }
 
@@ -100,10 +98,6 @@ public class SpriteDrag : UGUIDrag
 public class BaseTool : MonoBehaviour
 {
     public UGUIDrag drager;
-    public bool isLocked;
-    public GameObject lockIcon;
-    public string dragSound;
-    string m_soundId;
     bool m_was;
 
     internal UGUIDrag Drag => drager ? drager : (drager = GetComponent<UGUIDrag>());
@@ -114,7 +108,6 @@ public class BaseTool : MonoBehaviour
         bool on = d && d.isDragging;
         if (on && !m_was)
         {
-            if (!string.IsNullOrEmpty(dragSound)) m_soundId = AudioManager.Instance.PlayMusic(dragSound);
             m_was = true;
             OnToolStart();
         }
@@ -126,8 +119,8 @@ public class BaseTool : MonoBehaviour
     internal virtual void OnToolMove(Vector2 world) { }
     internal virtual void OnToolEnd() { }
 
-    public void Unlock() { isLocked = false; if (lockIcon) lockIcon.SetActive(false); }
-    public void StopSounds() { if (m_soundId != null) AudioManager.Instance.StopMusicByGUID(m_soundId); m_soundId = null; }
+    public void Unlock() { }
+    public void StopSounds() { }
     public void SetDragEnable(bool enable) { var d = Drag; if (d) d.enabled = enable; }
     public void BackPosition() { var d = Drag; if (d) d.BackPosition(); }
 
@@ -265,8 +258,6 @@ public class SpriteCollisionTriggerTool : BaseTool
 {
     [Serializable] public class ToolEvent : UnityEvent<SpriteCollisionTriggerTool> { }
     public Collider2D[] colliders = new Collider2D[0];
-    public Transform collidersContainer;
-    public Collider2D currentCollider;
     public ToolEvent onStart = new ToolEvent(), onHover = new ToolEvent(), onEnd = new ToolEvent();
     Sprite m_default;
     Collider2D m_over;
@@ -274,7 +265,7 @@ public class SpriteCollisionTriggerTool : BaseTool
     // The sprite this object shows again when a drag ends.
     public void SetDefaultSprite(Sprite sprite) => m_default = sprite;
 
-    internal override void OnToolStart() { colliders = ToolUtil.Targets(colliders, collidersContainer); onStart.Invoke(this); }
+    internal override void OnToolStart() { colliders = ToolUtil.Targets(colliders, null); onStart.Invoke(this); }
 
     internal override void OnToolMove(Vector2 world)
     {
@@ -282,7 +273,6 @@ public class SpriteCollisionTriggerTool : BaseTool
         if (c == m_over) return;
         m_over = c;
         if (!c) return;
-        currentCollider = c;
         onHover.Invoke(this);
     }
 
@@ -300,7 +290,6 @@ public abstract class CoverTool<T> : BaseTool where T : CoverTool<T>
 {
     [Serializable] public class ToolEvent : UnityEvent<T> { }
     public Transform area;
-    public float brushSize = 0.2f;
     public float toolProgress;
     public ToolEvent onStart = new ToolEvent(), onProgress = new ToolEvent(), onComplete = new ToolEvent(), onEnd = new ToolEvent();
     readonly Coverage m_cover = new Coverage();
@@ -312,7 +301,7 @@ public abstract class CoverTool<T> : BaseTool where T : CoverTool<T>
     internal override void OnToolMove(Vector2 world)
     {
         float before = toolProgress;
-        if (!m_cover.Mark(ToolUtil.WorldRect(area), world, brushSize)) return;
+        if (!m_cover.Mark(ToolUtil.WorldRect(area), world, 0.2f)) return;
         toolProgress = m_cover.Progress;
         int g = Grow(before, toolProgress, Rate, ref m_done);
         if (g > 0) onProgress.Invoke((T)this);
@@ -328,8 +317,7 @@ public class FoamTool : CoverTool<FoamTool>
 
 public class FoamCleanTool : CoverTool<FoamCleanTool>
 {
-    public float completeRate = 0.8f;
-    protected override float Rate => completeRate;
+    protected override float Rate => 0.8f;
 }
 
 // Scribbles onto its checker's area (its painter when it has one); complete when check.Progress reaches completeRate.
@@ -355,12 +343,11 @@ public class ScribbleTool : BaseTool
     }
 }
 
-// Erases its checker's area (its painter when it has one); complete when check.Progress reaches completeRate.
+// Erases its checker's area (its painter when it has one); complete when check.Progress reaches 0.8.
 public class ScribbleCleanTool : BaseTool
 {
     [Serializable] public class ToolEvent : UnityEvent<ScribbleCleanTool> { }
     public PaintCompleteChecker check;
-    public float completeRate = 0.8f;
     public ToolEvent onStart = new ToolEvent(), onProgress = new ToolEvent(), onComplete = new ToolEvent(), onEnd = new ToolEvent();
     bool m_done;
 
@@ -371,18 +358,16 @@ public class ScribbleCleanTool : BaseTool
         if (!check) return;
         float before = check.Progress;
         check.Mark(world, true);
-        int g = Grow(before, check.Progress, completeRate, ref m_done);
+        int g = Grow(before, check.Progress, 0.8f, ref m_done);
         if (g > 0) onProgress.Invoke(this);
         if (g == 2) onComplete.Invoke(this);
     }
 }
 
-// Measures how much of an area has been painted: its painter's coverage, or its own over area (default: itself).
+// Measures how much of an area has been painted: its painter's coverage, or its own over itself.
 public class PaintCompleteChecker : MonoBehaviour
 {
     public RenderTexturePainter painter;
-    public Transform area;
-    public float brushSize = 0.2f;
     readonly Coverage m_cover = new Coverage();
 
     public float Progress => painter ? painter.Cover.Progress : m_cover.Progress;
@@ -391,7 +376,7 @@ public class PaintCompleteChecker : MonoBehaviour
     internal void Mark(Vector2 world, bool erase)
     {
         if (painter) painter.PaintWorld(world, erase);
-        else m_cover.Mark(ToolUtil.WorldRect(area ? area : transform), world, brushSize);
+        else m_cover.Mark(ToolUtil.WorldRect(transform), world, 0.2f);
     }
 }
 

@@ -1,5 +1,4 @@
 // Stands in for the studio framework's widgets: SpriteMask, Particle2DSystem, Particle2DUGUI, SpriteLayerInputManager, UITouchLock, UITouchScale, ToolIconButton, MoreGameButton, JumpingNumberTextController.
-using System;
 using System.Collections;
 using DG.Tweening;
 using UnityEngine;
@@ -18,10 +17,9 @@ public class SpriteMask : MonoBehaviour
     }
 }
 
-// A burst that shows its object for duration seconds (no particles are drawn here).
+// A burst that shows its object for a second (no particles are drawn here).
 public class Particle2DSystem : MonoBehaviour
 {
-    public float duration = 1f;
     public bool isPlaying { get; private set; }
     float m_left;
 
@@ -29,11 +27,9 @@ public class Particle2DSystem : MonoBehaviour
     {
         gameObject.SetActive(true);
         isPlaying = true;
-        m_left = duration;
+        m_left = 1f;
         foreach (var ps in GetComponentsInChildren<ParticleSystem>()) ps.Play();
     }
-
-    public void Stop() => isPlaying = false;
 
     void Update()
     {
@@ -50,7 +46,6 @@ public class SpriteLayerInputManager : MonoBehaviour
     public class TouchEvent
     {
         public GameObject pointerOnObject;
-        public Vector2 worldPosition;
     }
 
     public LayerMask layers = -1;
@@ -67,31 +62,22 @@ public class SpriteLayerInputManager : MonoBehaviour
             int o = r ? r.sortingOrder : int.MinValue + 1;
             if (best == null || o > order) { best = h.collider.gameObject; order = o; }
         }
-        if (best) SendMessage("OnClick", new TouchEvent { pointerOnObject = best, worldPosition = w }, SendMessageOptions.DontRequireReceiver);
+        if (best) SendMessage("OnClick", new TouchEvent { pointerOnObject = best }, SendMessageOptions.DontRequireReceiver);
     }
 }
 
-// A lock over a UI item: while locked a press on it raises onLockedClick; Unlock hides the lock.
+// A lock over a UI item; Unlock hides the lock.
 public class UITouchLock : MonoBehaviour
 {
     public bool isLocked = true;
     public GameObject lockIcon;
-    public UnityEvent onLockedClick = new UnityEvent();
 
     public void Unlock() { isLocked = false; if (lockIcon) lockIcon.SetActive(false); }
-
-    void Update()
-    {
-        if (isLocked && Input.GetMouseButtonDown(0) && RectTransformUtility.RectangleContainsScreenPoint(transform as RectTransform, Input.mousePosition, null))
-            onLockedClick.Invoke();
-    }
 }
 
 // Shrinks its object while pressed and springs back on release.
 public class UITouchScale : MonoBehaviour
 {
-    public float pressScale = 0.9f;
-    public float duration = 0.1f;
     Vector3 m_base;
     bool m_down;
 
@@ -101,13 +87,13 @@ public class UITouchScale : MonoBehaviour
         {
             m_down = true;
             m_base = transform.localScale;
-            transform.DOScale(m_base * pressScale, duration);
+            transform.DOScale(m_base * 0.9f, 0.1f);
         }
         else if (m_down && !Input.GetMouseButton(0)) Release();
     }
 
     void OnDisable() { if (m_down) Release(); }
-    void Release() { m_down = false; transform.DOKill(); transform.DOScale(m_base, duration); }
+    void Release() { m_down = false; transform.DOKill(); transform.DOScale(m_base, 0.1f); }
 }
 
 // A sidebar tool icon that may be locked (lockIcon shown); Unlock(anim) removes the lock, popping it when anim.
@@ -153,33 +139,26 @@ public class MoreGameButton : MonoBehaviour
     }
 }
 
-// Counts number up or down to target over duration, and writes it to onChanged.
+// Counts number up from 0 to 100 over a second.
 public class JumpingNumberTextController : MonoBehaviour
 {
-    [Serializable] public class NumberEvent : UnityEvent<int> { }
     public int number;
-    public int target = 100;
-    public float duration = 1f;
-    public NumberEvent onChanged = new NumberEvent();
 
-    // Jumps from 0 to target, as the photo's score does.
-    public void TestChange() { number = 0; JumpTo(target); }
-
-    public void JumpTo(int value)
+    // Jumps from 0 to 100, as the photo's score does.
+    public void TestChange()
     {
+        number = 0;
         StopAllCoroutines();
-        StartCoroutine(Jump(number, value));
+        StartCoroutine(Jump());
     }
 
-    IEnumerator Jump(int from, int to)
+    IEnumerator Jump()
     {
-        for (float t = 0; t < duration; t += Time.deltaTime)
+        for (float t = 0; t < 1f; t += Time.deltaTime)
         {
-            number = (int)Mathf.Lerp(from, to, t / duration);
-            onChanged.Invoke(number);
+            number = (int)Mathf.Lerp(0, 100, t);
             yield return null;
         }
-        number = to;
-        onChanged.Invoke(number);
+        number = 100;
     }
 }

@@ -13,7 +13,7 @@ namespace UnityEngine
     public sealed class WaitForEndOfFrame : YieldInstruction { }
     public sealed class Coroutine : YieldInstruction
     {
-        internal MonoBehaviour owner; internal IEnumerator root; internal string method;
+        internal MonoBehaviour owner; internal IEnumerator root;
         internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done, eof; internal float wakeAt; internal object wait; internal int frame;
     }
@@ -28,7 +28,6 @@ namespace UnityEngine
     {
         internal int readyFrame; internal Action onDone;
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1 : 0.9f;
         public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
         internal void Finish() { isDone = true; onDone?.Invoke(); completed?.Invoke(this); }
@@ -41,9 +40,7 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static float timeScale { get; set; } = 1;
-        public static int frameCount => Engine.frameCount;
     }
 
     // stand-in: the host drives frames through Engine (Unity runs its own player loop).

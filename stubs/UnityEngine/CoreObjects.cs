@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.SceneManagement;
 namespace UnityEngine
 {
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -15,7 +14,6 @@ namespace UnityEngine
         internal bool destroyed;
         string objName;
         public virtual string name { get => objName; set => objName = value; }
-        public int GetInstanceID() => id;
         internal void NewId() => id = ++nextId;
         public override string ToString() => $"{name} ({GetType().FullName})";
         public override bool Equals(object o) => ReferenceEquals(this, o);
@@ -26,10 +24,6 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
 
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, true, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, worldPositionStays, null, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, true, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, true, position, rotation);
         public static void Destroy(Object obj, float t = 0) { if (!Dead(obj)) Engine.destroyQueue.Add((obj, Time.time + t)); }
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) => Engine.DestroyNow(obj, true);
         public static void DontDestroyOnLoad(Object target)
@@ -60,11 +54,9 @@ namespace UnityEngine
         public Transform transform => tr;
         public GameObject gameObject => this;
         public string tag { get => tagName; set => tagName = value; }
-        public bool CompareTag(string t) => tagName == t;
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (tr.par == null || tr.par.go.activeInHierarchy);
         internal bool IsLive => !destroyed && !tr.root.go.template;
-        public Scene scene => SceneManager.GetActiveScene();
         public void SetActive(bool value)
         {
             if (value == active) return;
@@ -128,29 +120,11 @@ namespace UnityEngine
         }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        public T GetComponentInParent<T>() { for (var t = tr; t != null; t = t.par) { var c = t.go.GetComponent<T>(); if (c != null) return c; } return default; }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { var l = new List<T>(); for (var t = tr; t != null; t = t.par) if (includeInactive || t.go.activeInHierarchy) l.AddRange(t.go.GetComponents<T>()); return l.ToArray(); }
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             bool got = false;
             foreach (var mb in comps.OfType<MonoBehaviour>().ToArray()) got |= Engine.Send(mb, methodName, value);
             if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError($"SendMessage {methodName} has no receiver!");
-        }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var g in Tree(false).ToArray()) g.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-        }
-        public static GameObject Find(string name)
-        {
-            if (name.Contains('/'))
-            {
-                var parts = name.TrimStart('/').Split('/', 2);
-                foreach (var g in Engine.SceneObjects(true))
-                    if (g.tr.par == null && g.name == parts[0]) { var t = parts.Length > 1 ? g.tr.Find(parts[1]) : g.tr; if (t != null && t.go.activeInHierarchy) return t.go; }
-                return null;
-            }
-            return Engine.SceneObjects(true).FirstOrDefault(g => g.name == name);
         }
         public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
         public static GameObject FindGameObjectWithTag(string tag) => Engine.SceneObjects(true).FirstOrDefault(g => g.tagName == tag);
@@ -164,17 +138,11 @@ namespace UnityEngine
         public Transform transform => go?.tr;
         public override string name { get => go?.name; set { if (go != null) go.name = value; } }
         public string tag { get => go.tag; set => go.tag = value; }
-        public bool CompareTag(string t) => go.CompareTag(t);
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => go.GetComponentsInParent<T>(includeInactive);
         public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.BroadcastMessage(methodName, value, options);
     }
 
     public class Behaviour : Component
@@ -206,24 +174,8 @@ namespace UnityEngine
             Engine.Advance(co);
             return co;
         }
-        public Coroutine StartCoroutine(string methodName, object value = null)
-        {
-            var m = Engine.FindMethod(GetType(), methodName);
-            if (m == null) { Debug.LogError($"Coroutine '{methodName}' couldn't be started!"); return null; }
-            var co = StartCoroutine((IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null));
-            if (co != null) co.method = methodName;
-            return co;
-        }
-        public void StopCoroutine(IEnumerator routine) { foreach (var c in Engine.coroutines) if (c.owner == this && c.root == routine) c.done = true; }
-        public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) routine.done = true; }
-        public void StopCoroutine(string methodName) { foreach (var c in Engine.coroutines) if (c.owner == this && c.method == methodName) c.done = true; }
         public void StopAllCoroutines() { foreach (var c in Engine.coroutines) if (c.owner == this) c.done = true; }
         public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Inv { mb = this, name = methodName, at = Time.time + time, rate = -1, frame = Engine.frameCount });
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.invokes.Add(new Engine.Inv { mb = this, name = methodName, at = Time.time + time, rate = repeatRate, frame = Engine.frameCount });
-        public void CancelInvoke() { foreach (var i in Engine.invokes) if (i.mb == this) i.dead = true; }
-        public void CancelInvoke(string methodName) { foreach (var i in Engine.invokes) if (i.mb == this && i.name == methodName) i.dead = true; }
-        public bool IsInvoking() => Engine.invokes.Any(i => i.mb == this && !i.dead);
-        public bool IsInvoking(string methodName) => Engine.invokes.Any(i => i.mb == this && !i.dead && i.name == methodName);
         public static void print(object message) => Debug.Log(message);
     }
 
@@ -255,11 +207,7 @@ namespace UnityEngine
         public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
         public Vector3 position { get => par == null ? lp : par.TransformPoint(lp); set => lp = par == null ? value : par.InverseTransformPoint(value); }
         public Quaternion rotation { get => par == null ? lr : par.rotation * lr; set => lr = par == null ? value : Quaternion.Inverse(par.rotation) * value; }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => par == null ? ls : Vector3.Scale(par.lossyScale, ls);
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
         public Vector3 TransformPoint(Vector3 p) { var v = lr * Vector3.Scale(ls, p) + lp; return par == null ? v : par.TransformPoint(v); }
         public Vector3 InverseTransformPoint(Vector3 p) { if (par != null) p = par.InverseTransformPoint(p); return Div(Quaternion.Inverse(lr) * (p - lp), ls); }
         public Transform root { get { var t = this; while (t.par != null) t = t.par; return t; } }
@@ -276,27 +224,18 @@ namespace UnityEngine
             }
             return t;
         }
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.par) if (t == p) return true; return false; }
-        public int GetSiblingIndex() => par == null ? 0 : par.kids.IndexOf(this);
         public void SetSiblingIndex(int i) { if (par == null) return; par.kids.Remove(this); par.kids.Insert(Math.Clamp(i, 0, par.kids.Count), this); }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void DetachChildren() { foreach (var k in kids.ToArray()) k.SetParent(null); }
         public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
     }
 
     public sealed class RectTransform : Transform
     {
-        public enum Axis { Horizontal, Vertical }
         Vector2 amin = new Vector2(0.5f, 0.5f), amax = new Vector2(0.5f, 0.5f), piv = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta = new Vector2(100, 100);
         Rect ParentRect => par is RectTransform p ? p.rect : default;
         Vector2 RefPoint { get { var pr = ParentRect; return pr.min + Vector2.Scale(pr.size, amin + Vector2.Scale(amax - amin, piv)); } }
         public Vector2 anchoredPosition { get => (Vector2)lp - RefPoint; set { var r = RefPoint; lp = new Vector3(r.x + value.x, r.y + value.y, lp.z); } }
-        public Vector3 anchoredPosition3D { get => new Vector3(anchoredPosition.x, anchoredPosition.y, lp.z); set { anchoredPosition = value; lp.z = value.z; } }
-        public Vector2 anchorMin { get => amin; set { var a = anchoredPosition; amin = value; anchoredPosition = a; } }
-        public Vector2 anchorMax { get => amax; set { var a = anchoredPosition; amax = value; anchoredPosition = a; } }
-        public Vector2 pivot { get => piv; set { var a = anchoredPosition; piv = value; anchoredPosition = a; } }
         public Rect rect
         {
             get
@@ -314,12 +253,6 @@ namespace UnityEngine
         {
             get => anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - piv);
             set { var d = value - offsetMax; sizeDelta += d; anchoredPosition += Vector2.Scale(d, piv); }
-        }
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var i = (int)axis; var s = sizeDelta;
-            s[i] = size - ParentRect.size[i] * (amax[i] - amin[i]);
-            sizeDelta = s;
         }
         public void GetLocalCorners(Vector3[] c)
         {

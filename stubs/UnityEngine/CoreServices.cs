@@ -5,10 +5,8 @@ using System.IO;
 using System.Linq;
 namespace UnityEngine
 {
-    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Mouse0 = 323, Mouse1 = 324 }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public struct Touch { public int fingerId; public Vector2 position, deltaPosition; public TouchPhase phase; public int tapCount; }
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum KeyCode { Escape = 27 }
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
 
     public static class Input
     {
@@ -22,18 +20,11 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
         public static bool GetMouseButtonUp(int button) => button == 0 && up;
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
-        public static bool GetKey(KeyCode key) => keys.Contains(key);
         public static int touchCount => touches >= 0 ? touches : held || up ? 1 : 0;
-        public static Touch GetTouch(int index) => new Touch
-        {
-            fingerId = index, position = pointer, deltaPosition = pointer - lastPointer, tapCount = 1,
-            phase = down ? TouchPhase.Began : up ? TouchPhase.Ended : pointer != lastPointer ? TouchPhase.Moved : TouchPhase.Stationary
-        };
         public static void SetPointer(Vector2 screenPos) => pointer = screenPos; // stand-in
         public static void PressPointer() { held = true; pendDown = true; } // stand-in: button 0 / first touch goes down in the next frame
         public static void ReleasePointer() { held = false; pendUp = true; } // stand-in
         public static void PressKey(KeyCode key) => pendKeys.Add(key); // stand-in: the key is down for the next frame
-        public static void SetTouchCount(int count) => touches = count; // stand-in: force touchCount (-1: follow the pointer)
         internal static void BeginFrame() { down = pendDown; up = pendUp; pendDown = pendUp = false; keys.UnionWith(pendKeys); pendKeys.Clear(); }
         internal static void EndFrame() { down = up = false; keys.Clear(); lastPointer = pointer; }
         internal static void Clear() { EndFrame(); pointer = lastPointer = default; held = pendDown = pendUp = false; pendKeys.Clear(); touches = -1; multiTouchEnabled = true; }
@@ -42,12 +33,7 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.Out.WriteLine(message);
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogWarning(object message) => Console.Out.WriteLine("Warning: " + message);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Console.Out.WriteLine("Error: " + message);
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception e) => Console.Out.WriteLine("Exception: " + e);
     }
 
@@ -58,13 +44,11 @@ namespace UnityEngine
         public static RuntimePlatform platform { get; private set; } = RuntimePlatform.IPhonePlayer;
         public static int targetFrameRate { get; set; } = -1;
         public static string dataPath => Path.Combine(AppContext.BaseDirectory, "Data");
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static string persistentDataPath { get { var p = dataDir ?? Path.Combine(Path.GetTempPath(), "salon-game-data"); Directory.CreateDirectory(p); return p; } }
         public static void SetPersistentDataPath(string path) { dataDir = path; PlayerPrefs.Clear(); } // stand-in
         public static void SetPlatform(RuntimePlatform p) => platform = p; // stand-in: the device the game believes it runs on
         public static readonly List<string> openedUrls = new List<string>(); // stand-in: URLs OpenURL was asked to open
         public static void OpenURL(string url) { openedUrls.Add(url); Debug.Log("Application.OpenURL " + url); }
-        public static void Quit() { Debug.Log("Application.Quit"); Engine.Stop(); }
         internal static void Clear() { platform = RuntimePlatform.IPhonePlayer; targetFrameRate = -1; openedUrls.Clear(); }
     }
 
@@ -99,7 +83,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) => D[key] = value ?? "";
         public static bool HasKey(string key) => D.ContainsKey(key);
         public static void DeleteKey(string key) => D.Remove(key);
-        public static void DeleteAll() => D.Clear();
         public static void Save() => File.WriteAllLines(FilePath, D.Select(kv =>
             (kv.Value is int ? "i" : kv.Value is float ? "f" : "s") + "\t" + Esc(kv.Key) + "\t" + Esc(kv.Value is float f ? f.ToString("R", System.Globalization.CultureInfo.InvariantCulture) : kv.Value.ToString())));
         internal static void Clear() => store = null; // memory only: the next use reads the file again, like a new app run
@@ -144,7 +127,6 @@ namespace UnityEngine
             }
             return type == typeof(Sprite) ? s : ((Sprite)s).texture;
         }
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
         public static Object Load(string path, Type type)
         {
@@ -163,7 +145,6 @@ namespace UnityEngine
                 .Select(kv => Match(kv.Value, typeof(T)) as T).Where(x => x != null).ToArray();
             return found.Length == 0 && IsArt(typeof(T)) ? new[] { (T)Placeholder(path, typeof(T)) } : found;
         }
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
         public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
         public static ResourceRequest LoadAsync(string path, Type type)
         {
@@ -176,21 +157,14 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : Attribute { public SpaceAttribute() { } }
     [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
-    [AttributeUsage(AttributeTargets.Method)] public class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute
     {
         public Type m_Type0, m_Type1;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
     }
 }

@@ -15,7 +15,6 @@ namespace UnityEngine
         public Collider2D collider { get; internal set; }
         public Vector2 point { get; internal set; }
         public float distance { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
         public static implicit operator bool(RaycastHit2D h) => h.collider != null;
     }
 
@@ -96,12 +95,6 @@ namespace UnityEngine
             if (a > b) (a, b) = (b, a);
             t0 = Math.Max(t0, a); t1 = Math.Min(t1, b);
             return t0 <= t1;
-        }
-
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
-        {
-            var h = Raycast(point, Vector2.zero, 0, layerMask);
-            return h.collider;
         }
     }
 }

@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
 
     // Every camera maps as orthographic: the view is 2*orthographicSize world units high, centred on the camera.
     public class Camera : Behaviour
@@ -37,7 +37,6 @@ namespace UnityEngine
             return new Vector3((l.x / (2 * orthographicSize * aspect) + 0.5f) * pixelWidth, (l.y / (2 * orthographicSize) + 0.5f) * pixelHeight, l.z);
         }
         public Vector3 WorldToViewportPoint(Vector3 p) { var s = WorldToScreenPoint(p); return new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z); }
-        public Vector3 ViewportToWorldPoint(Vector3 p) => ScreenToWorldPoint(new Vector3(p.x * pixelWidth, p.y * pixelHeight, p.z));
         public Ray ScreenPointToRay(Vector3 p) => new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, nearClipPlane)), transform.rotation * new Vector3(0, 0, 1));
     }
 
@@ -47,7 +46,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public Material sharedMaterial { get => shared; set { shared = value; instanced = false; } }
         public Material material
         {
             get { if (!instanced) { shared = new Material(shared != null ? shared : new Material(Shader.Find("Sprites/Default"))); instanced = true; } return shared; }
@@ -73,12 +71,8 @@ namespace UnityEngine
         }
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
     public class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
-        public Camera worldCamera { get; set; }
         public float planeDistance { get; set; } = 100;
         public int sortingOrder { get; set; }
     }
@@ -110,5 +104,5 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    public enum BlendMode { Zero = 0, One = 1, SrcAlpha = 5, OneMinusSrcAlpha = 10 }
+    public enum BlendMode { One = 1, SrcAlpha = 5, OneMinusSrcAlpha = 10 }
 }

@@ -4,13 +4,11 @@ using System.Linq;
 using UnityEngine.Events;
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
     public struct Scene
     {
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
-        public bool isLoaded => name != null;
-        public bool IsValid() => name != null;
         public static bool operator ==(Scene a, Scene b) => a.name == b.name;
         public static bool operator !=(Scene a, Scene b) => a.name != b.name;
         public override bool Equals(object o) => o is Scene s && s == this;
@@ -21,15 +19,10 @@ namespace UnityEngine.SceneManagement
         static readonly List<string> build = new List<string> { "Launch" };
         static Scene active = new Scene { name = "Launch", buildIndex = 0 };
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        // stand-in: the build's scene list (index = buildIndex); the first is the scene the host starts in. Default: "Launch"; unknown names are appended.
-        public static void SetBuildScenes(params string[] names) { build.Clear(); build.AddRange(names); active = Make(names[0]); }
         static Scene Make(string name) { if (!build.Contains(name)) build.Add(name); return new Scene { name = name, buildIndex = build.IndexOf(name) }; }
-        static Scene Make(int index) => index >= 0 && index < build.Count ? Make(build[index]) : default;
         public static Scene GetActiveScene() => active;
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Load(Make(sceneName), mode);
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Load(Make(sceneBuildIndex), mode);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => LoadAsync(Make(sceneName), mode);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => LoadAsync(Make(sceneBuildIndex), mode);
         static AsyncOperation LoadAsync(Scene s, LoadSceneMode mode)
         {
             var op = new AsyncOperation { readyFrame = Engine.frameCount + 1, onDone = () => Do(s, mode) };

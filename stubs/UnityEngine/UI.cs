@@ -57,7 +57,6 @@ namespace UnityEngine.UI
     public class ScrollRect : MonoBehaviour
     {
         public RectTransform content, viewport;
-        public bool horizontal = true, vertical = true;
         float hn, vn = 1;
         float Hidden(int axis)
         {
@@ -80,7 +79,7 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class AspectRatioFitter : MonoBehaviour
     {
-        public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
+        public enum AspectMode { WidthControlsHeight = 1, HeightControlsWidth = 2 }
         public AspectMode aspectMode;
         float ratio = 1;
         public float aspectRatio { get => ratio; set { ratio = value; Fit(); } }

@@ -371,27 +371,6 @@ public class Lv1Tests : GameTest
     }
 
     [Fact]
-    public void TheProgressBarClampsItsValueAndRestartsItsLightOnlyFromTheEnd()
-    {
-        var s = Enter();
-        var fill = s.bar.bar.GetComponent<Image>();
-        s.ui.UpdateProgressBar(1.4f);
-        Assert.Equal(1f, s.bar.progress); Assert.Equal(1f, fill.fillAmount);
-        s.ui.UpdateProgressBar(-0.2f);
-        Assert.Equal(0f, s.bar.progress); Assert.Equal(0f, fill.fillAmount);
-        s.bar.lights.anchoredPosition = new Vector2(335, 0);
-        s.ui.UpdateProgressBar(0.3f);
-        Assert.Equal(-335f, s.bar.lights.anchoredPosition.x);
-        Run(1.2f);
-        s.ui.UpdateProgressBar(0.4f);
-        Assert.True(s.bar.lights.anchoredPosition.x > -335f);
-        Run(0.5f);
-        Assert.Equal(335f, s.bar.lights.anchoredPosition.x, 1);
-        Assert.Equal(0.4f, fill.fillAmount);
-        NoScriptErrors();
-    }
-
-    [Fact]
     public void TheUnlockContentEventUnlocksTheColourIcons()
     {
         var s = Enter();

@@ -64,14 +64,14 @@ namespace DG.Tweening
 
     public abstract class Tween
     {
-        public object target, id;
+        public object target;
         internal float duration, delay, delayLeft, total, pos, pendingTo = -1;
         internal int loops = 1, loop;
         internal LoopType loopType;
         internal Ease ease;
-        internal bool active = true, playing = true, started, isComplete, autoKill = true, relative, independent, fresh, updating, completing;
+        internal bool active = true, playing = true, started, isComplete, autoKill = true, fresh, updating, completing;
         internal Sequence parent;
-        internal TweenCallback onStart, onUpdate, onStepComplete, onComplete, onKill;
+        internal TweenCallback onComplete;
 
         internal Tween(Ease defaultEase) { ease = defaultEase; DOTween.tweens.Add(this); }
 
@@ -82,7 +82,7 @@ namespace DG.Tweening
         internal abstract void Apply(float from, float to);
         internal virtual void OnStartup() { }
 
-        internal void Startup() { started = true; fresh = true; OnStartup(); DOTween.Fire(onStart); }
+        internal void Startup() { started = true; fresh = true; OnStartup(); }
 
         internal void Advance(float dt)
         {
@@ -108,13 +108,13 @@ namespace DG.Tweening
                     if (loops > 0 && nl >= loops) { nl = loops - 1; np = duration; }
                     if (nl > loop)
                     {
-                        Render(pos, duration); DOTween.Fire(onStepComplete);
+                        Render(pos, duration);
                         for (loop++; ; loop++)
                         {
                             if (loopType != LoopType.Yoyo) Apply(duration, 0);
                             fresh = true;
                             if (loop == nl) break;
-                            Render(0, duration); DOTween.Fire(onStepComplete);
+                            Render(0, duration);
                         }
                         Render(0, np);
                     }
@@ -122,8 +122,7 @@ namespace DG.Tweening
                     else Render(pos, np);
                     pos = np; total = t;
                 }
-                DOTween.Fire(onUpdate);
-                if (done) { if (!isComplete) { isComplete = true; DOTween.Fire(onStepComplete); DOTween.Fire(onComplete); } }
+                if (done) { if (!isComplete) { isComplete = true; DOTween.Fire(onComplete); } }
                 else isComplete = false;
             }
             finally { updating = false; }
@@ -142,7 +141,6 @@ namespace DG.Tweening
             if (!active) return;
             active = false;
             DOTween.tweens.Remove(this);
-            DOTween.Fire(onKill);
         }
     }
 
@@ -227,11 +225,11 @@ namespace DG.Tweening
 
         public static Sequence Sequence() => new Sequence();
 
-        // Kills the running tweens whose target or id is the given object; returns how many.
+        // Kills the running tweens whose target is the given object; returns how many.
         public static int Kill(object targetOrId, bool complete = false)
         {
             if (targetOrId == null) return 0;
-            var hit = tweens.Where(t => t.parent == null && t.active && (ReferenceEquals(t.target, targetOrId) || Equals(t.id, targetOrId))).ToList();
+            var hit = tweens.Where(t => t.parent == null && t.active && ReferenceEquals(t.target, targetOrId)).ToList();
             foreach (var t in hit) t.Kill(complete);
             return hit.Count;
         }
@@ -242,7 +240,7 @@ namespace DG.Tweening
             {
                 if (!t.active || t.parent != null) continue;
                 if (Dead(t.target)) { t.Die(); continue; }
-                if (t.playing && !t.isComplete) t.Advance(t.independent ? dt : dt * Time.timeScale);
+                if (t.playing && !t.isComplete) t.Advance(dt * Time.timeScale);
             }
         }
 
@@ -259,11 +257,11 @@ namespace DG.Tweening
             if (cb != null) Engine.Guard(() => cb()); // an error in a callback is caught and logged, as DOTween's safe mode does
         }
 
-        internal static Tweener Make<T>(object target, Func<T> get, Action<T> set, T end, float duration, Func<T, T, float, T> lerp, Func<T, T, T> add)
+        internal static Tweener Make<T>(object target, Func<T> get, Action<T> set, T end, float duration, Func<T, T, float, T> lerp)
         {
             var t = new Tweener(target, duration);
             T start = default;
-            t.startup = () => { start = get(); if (t.relative) end = add(start, end); };
+            t.startup = () => start = get();
             t.setter = f => set(lerp(start, end, f));
             return t;
         }
@@ -312,16 +310,13 @@ namespace DG.Tweening
     public static class ShortcutExtensions
     {
         static Func<float, float, float, float> F = (a, b, f) => a + (b - a) * f;
-        static Func<float, float, float> FA = (a, b) => a + b;
-        static Func<Vector2, Vector2, Vector2> V2A = (a, b) => a + b;
-        static Func<Vector3, Vector3, Vector3> V3A = (a, b) => a + b;
         static float R(float v, bool snap) => snap ? MathF.Round(v) : v;
         static Vector3 R(Vector3 v, bool snap) => snap ? new Vector3(MathF.Round(v.x), MathF.Round(v.y), MathF.Round(v.z)) : v;
 
         static Tweener V3(object target, Func<Vector3> get, Action<Vector3> set, Vector3 end, float duration, bool snapping = false) =>
-            DOTween.Make(target, get, v => set(R(v, snapping)), end, duration, Vector3.LerpUnclamped, V3A);
+            DOTween.Make(target, get, v => set(R(v, snapping)), end, duration, Vector3.LerpUnclamped);
         static Tweener Fl(object target, Func<float> get, Action<float> set, float end, float duration, bool snapping = false) =>
-            DOTween.Make(target, get, v => set(R(v, snapping)), end, duration, F, FA);
+            DOTween.Make(target, get, v => set(R(v, snapping)), end, duration, F);
 
         public static Tweener DOMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) => V3(t, () => t.position, v => t.position = v, endValue, duration, snapping);
         public static Tweener DOLocalMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) => V3(t, () => t.localPosition, v => t.localPosition = v, endValue, duration, snapping);
@@ -339,7 +334,7 @@ namespace DG.Tweening
             tw.startup = () =>
             {
                 var s = get().eulerAngles;
-                var e = tw.relative ? s + end : new Vector3(s.x + Short(end.x - s.x), s.y + Short(end.y - s.y), s.z + Short(end.z - s.z));
+                var e = new Vector3(s.x + Short(end.x - s.x), s.y + Short(end.y - s.y), s.z + Short(end.z - s.z));
                 tw.setter = f => set(Quaternion.Euler(Vector3.LerpUnclamped(s, e, f)));
             };
             return tw;
@@ -348,7 +343,7 @@ namespace DG.Tweening
         public static Tweener DORotate(this Transform t, Vector3 endValue, float duration) => Euler(t, () => t.rotation, q => t.rotation = q, endValue, duration);
         public static Tweener DOLocalRotate(this Transform t, Vector3 endValue, float duration) => Euler(t, () => t.localRotation, q => t.localRotation = q, endValue, duration);
         public static Tweener DORotateQuaternion(this Transform t, Quaternion endValue, float duration) =>
-            DOTween.Make(t, () => t.rotation, q => t.rotation = q, endValue, duration, Quaternion.SlerpUnclamped, (a, b) => a * b);
+            DOTween.Make(t, () => t.rotation, q => t.rotation = q, endValue, duration, Quaternion.SlerpUnclamped);
 
         // Moves to endValue while hopping numJumps times jumpPower high (a parabola per hop), as one sequence targeting the transform.
         public static Sequence DOLocalJump(this Transform t, Vector3 endValue, float jumpPower, int numJumps, float duration, bool snapping = false)
@@ -368,7 +363,7 @@ namespace DG.Tweening
         }
 
         public static Tweener DOAnchorPos(this RectTransform t, Vector2 endValue, float duration, bool snapping = false) =>
-            DOTween.Make(t, () => t.anchoredPosition, v => t.anchoredPosition = (Vector2)R(v, snapping), endValue, duration, Vector2.LerpUnclamped, V2A);
+            DOTween.Make(t, () => t.anchoredPosition, v => t.anchoredPosition = (Vector2)R(v, snapping), endValue, duration, Vector2.LerpUnclamped);
         public static Tweener DOAnchorPosX(this RectTransform t, float endValue, float duration, bool snapping = false) =>
             Fl(t, () => t.anchoredPosition.x, v => { var p = t.anchoredPosition; p.x = v; t.anchoredPosition = p; }, endValue, duration, snapping);
         public static Tweener DOAnchorPosY(this RectTransform t, float endValue, float duration, bool snapping = false) =>

@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         static Vector2 pointer, lastPointer;
         static bool held, pendDown, pendUp, down, up;
-        static int touches = -1;
         static readonly HashSet<KeyCode> pendKeys = new HashSet<KeyCode>(), keys = new HashSet<KeyCode>();
         public static bool multiTouchEnabled { get; set; } = true;
         public static Vector3 mousePosition => new Vector3(pointer.x, pointer.y, 0);
@@ -20,14 +19,14 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
         public static bool GetMouseButtonUp(int button) => button == 0 && up;
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
-        public static int touchCount => touches >= 0 ? touches : held || up ? 1 : 0;
+        public static int touchCount => held || up ? 1 : 0;
         public static void SetPointer(Vector2 screenPos) => pointer = screenPos; // stand-in
         public static void PressPointer() { held = true; pendDown = true; } // stand-in: button 0 / first touch goes down in the next frame
         public static void ReleasePointer() { held = false; pendUp = true; } // stand-in
         public static void PressKey(KeyCode key) => pendKeys.Add(key); // stand-in: the key is down for the next frame
         internal static void BeginFrame() { down = pendDown; up = pendUp; pendDown = pendUp = false; keys.UnionWith(pendKeys); pendKeys.Clear(); }
         internal static void EndFrame() { down = up = false; keys.Clear(); lastPointer = pointer; }
-        internal static void Clear() { EndFrame(); pointer = lastPointer = default; held = pendDown = pendUp = false; pendKeys.Clear(); touches = -1; multiTouchEnabled = true; }
+        internal static void Clear() { EndFrame(); pointer = lastPointer = default; held = pendDown = pendUp = false; pendKeys.Clear(); multiTouchEnabled = true; }
     }
 
     public static class Debug
@@ -164,7 +163,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
     }
 }

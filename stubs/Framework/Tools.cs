@@ -320,48 +320,41 @@ public class FoamCleanTool : CoverTool<FoamCleanTool>
     protected override float Rate => 0.8f;
 }
 
-// Scribbles onto its checker's area (its painter when it has one); complete when check.Progress reaches completeRate.
-public class ScribbleTool : BaseTool
+// Scribbles onto (or erases) its checker's area (its painter when it has one); complete when check.Progress reaches Rate.
+public abstract class PaintTool<T> : BaseTool where T : PaintTool<T>
 {
-    [Serializable] public class ToolEvent : UnityEvent<ScribbleTool> { }
+    [Serializable] public class ToolEvent : UnityEvent<T> { }
     public PaintCompleteChecker check;
-    public Texture2D sourceTex;
-    public float completeRate = 0.8f;
     public ToolEvent onStart = new ToolEvent(), onProgress = new ToolEvent(), onComplete = new ToolEvent(), onEnd = new ToolEvent();
     bool m_done;
+    protected abstract float Rate { get; }
+    protected abstract bool Erase { get; }
 
-    internal override void OnToolStart() => onStart.Invoke(this);
-    internal override void OnToolEnd() => onEnd.Invoke(this);
+    internal override void OnToolStart() => onStart.Invoke((T)this);
+    internal override void OnToolEnd() => onEnd.Invoke((T)this);
     internal override void OnToolMove(Vector2 world)
     {
         if (!check) return;
         float before = check.Progress;
-        check.Mark(world, false);
-        int g = Grow(before, check.Progress, completeRate, ref m_done);
-        if (g > 0) onProgress.Invoke(this);
-        if (g == 2) onComplete.Invoke(this);
+        check.Mark(world, Erase);
+        int g = Grow(before, check.Progress, Rate, ref m_done);
+        if (g > 0) onProgress.Invoke((T)this);
+        if (g == 2) onComplete.Invoke((T)this);
     }
 }
 
-// Erases its checker's area (its painter when it has one); complete when check.Progress reaches 0.8.
-public class ScribbleCleanTool : BaseTool
+public class ScribbleTool : PaintTool<ScribbleTool>
 {
-    [Serializable] public class ToolEvent : UnityEvent<ScribbleCleanTool> { }
-    public PaintCompleteChecker check;
-    public ToolEvent onStart = new ToolEvent(), onProgress = new ToolEvent(), onComplete = new ToolEvent(), onEnd = new ToolEvent();
-    bool m_done;
+    public Texture2D sourceTex;
+    public float completeRate = 0.8f;
+    protected override float Rate => completeRate;
+    protected override bool Erase => false;
+}
 
-    internal override void OnToolStart() => onStart.Invoke(this);
-    internal override void OnToolEnd() => onEnd.Invoke(this);
-    internal override void OnToolMove(Vector2 world)
-    {
-        if (!check) return;
-        float before = check.Progress;
-        check.Mark(world, true);
-        int g = Grow(before, check.Progress, 0.8f, ref m_done);
-        if (g > 0) onProgress.Invoke(this);
-        if (g == 2) onComplete.Invoke(this);
-    }
+public class ScribbleCleanTool : PaintTool<ScribbleCleanTool>
+{
+    protected override float Rate => 0.8f;
+    protected override bool Erase => true;
 }
 
 // Measures how much of an area has been painted: its painter's coverage, or its own over itself.

@@ -78,8 +78,7 @@ public class HomeTests : GameTest
     // A popup prefab as the project holds one: registered first, so its scripts wake only in the copy.
     static T PopupPrefab<T>(string path, params string[] sprites) where T : BasePopUp
     {
-        var go = new GameObject(path, typeof(RectTransform));
-        Resources.Register(path, go);
+        var go = Prefab(path);
         var p = go.AddComponent<T>();
         p.mask = Rect("Mask", go.transform).gameObject.AddComponent<Image>();
         p.container = Rect("Container", go.transform);
@@ -94,12 +93,7 @@ public class HomeTests : GameTest
 
     static void BlockLayerPrefab()
     {
-        foreach (var name in new[] { "BlockLayer", "BlockLayer2" })
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            Resources.Register(name, go);
-            go.AddComponent<BlockLayer>();
-        }
+        foreach (var name in new[] { "BlockLayer", "BlockLayer2" }) Prefab(name, go => go.AddComponent<BlockLayer>());
     }
 
     static int Live<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>().Length;

@@ -79,11 +79,11 @@ public abstract class GameTest : IDisposable
     protected static Transform Canvas() => GameObject.FindWithTag("Canvas")?.transform ?? Go("Canvas", null, "Canvas").transform;
 
     // A prefab registered in Resources under its name, built by the caller; its scripts wake only in the copy.
-    protected static GameObject Prefab(string path, Action<GameObject> build)
+    protected static GameObject Prefab(string path, Action<GameObject> build = null)
     {
         var go = new GameObject(path, typeof(RectTransform));
         Resources.Register(path, go);
-        build(go);
+        build?.Invoke(go);
         return go;
     }
 

@@ -23,7 +23,6 @@ public class Lv1Tests : GameTest
         public ProgressBar bar;
     }
 
-    static GameObject Template(string path) { var go = new GameObject(path, typeof(RectTransform)); Resources.Register(path, go); return go; }
 
     static BasePageManager.Asset[] Assets(params string[] paths) => paths.Select(p => new BasePageManager.Asset { path = p, folder = BasePageManager.AssetPath.StreamingAssets }).ToArray();
 
@@ -67,7 +66,7 @@ public class Lv1Tests : GameTest
     // The hairstyle popup: eight style icons named 1..8, its title and pictures preloaded.
     void StylePopupPrefab()
     {
-        var g = Template("Lv1PopupGame");
+        var g = Prefab("Lv1PopupGame");
         var p = g.AddComponent<Lv1PopupGameController>();
         PopupFrame(p, g.transform);
         p.m_scrollBar2 = Rect("Bar", p.container); p.m_scrollContent2 = Rect("Content", p.m_scrollBar2); p.m_scrollIcons2 = Rect("Icons", p.m_scrollContent2);
@@ -81,9 +80,9 @@ public class Lv1Tests : GameTest
     Lv1 Scene(int model = 1)
     {
         GameDataManager.Instance.modelIndex = model;
-        Template("BlockLayer2").AddComponent<BlockLayer>();
-        Template("Tick");
-        Template("RateUsPopUp").AddComponent<RateUsPopUp>().enabled = false; // the rating popup itself is not Lv1's job
+        Prefab("BlockLayer2").AddComponent<BlockLayer>();
+        Prefab("Tick");
+        Prefab("RateUsPopUp").AddComponent<RateUsPopUp>().enabled = false; // the rating popup itself is not Lv1's job
         StylePopupPrefab();
 
         var s = new Lv1();

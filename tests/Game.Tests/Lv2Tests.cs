@@ -21,15 +21,6 @@ public class Lv2Tests : GameTest
         public Transform[] brows, spots, creams, tips, eyeTools, eyePos;
     }
 
-    // A prefab registered before its scripts are added, so they wake only in the copy.
-    static GameObject Pre(string path, Action<GameObject> build = null)
-    {
-        var go = new GameObject(path, typeof(RectTransform));
-        Resources.Register(path, go);
-        build?.Invoke(go);
-        return go;
-    }
-
     static SpriteRenderer Spr(string name, Transform parent, Vector2 pos, float w = 0, float h = 0, bool on = true)
     {
         var sr = Add<SpriteRenderer>(name, parent);
@@ -69,8 +60,8 @@ public class Lv2Tests : GameTest
     static Lv2 Build(bool unlocked = true)
     {
         if (unlocked) UnlockManager.instance.SetItemUnLockStatus_after24h_withId("scene_lock_2_" + GameDataManager.Instance.modelIndex);
-        Pre("BlockLayer2", g => g.AddComponent<BlockLayer>());
-        Pre("Tick");
+        Prefab("BlockLayer2", g => g.AddComponent<BlockLayer>());
+        Prefab("Tick");
         var s = new Lv2();
         var canvas = Canvas();
         var mgo = Go("Lv2Manager");
@@ -247,7 +238,7 @@ public class Lv2Tests : GameTest
     public void EntryPreloadsTheModelInitsThePaintersGreysTheToolsShowsTheSideBarAndChecksTheLock()
     {
         GameDataManager.Instance.modelIndex = 3;
-        Pre("SceneLocked", g => { g.SetActive(false); g.AddComponent<ScenLockedController>(); });
+        Prefab("SceneLocked", g => { g.SetActive(false); g.AddComponent<ScenLockedController>(); });
         var s = Build(unlocked: false);
         var paths = s.man.preLoadTextures.Select(a => a.path).ToArray();
         foreach (var f in new[] { "model", "eyebroworiginal", "eye", "closedeye_2", "closedeye_1" })
@@ -381,7 +372,7 @@ public class Lv2Tests : GameTest
     [Fact]
     public void MaskPopupEnablesTheMaskWhichIsScribbledOnAndCleanedAndTheFifthTickFinishesTheLevel()
     {
-        Pre("MaskSpaPopup", g => PopupParts(g.AddComponent<MakeMaskPopupController>()));
+        Prefab("MaskSpaPopup", g => PopupParts(g.AddComponent<MakeMaskPopupController>()));
         var s = Build();
         Run(2.5f);
         foreach (var t in new[] { s.foamClean, s.brow, s.ance2, s.nose }) TickController.Instance.AddTo(t);
@@ -440,7 +431,7 @@ public class Lv2Tests : GameTest
     // A base-spa acne tool over two pimples, whose hover opens "AncePopup".
     static (Lv2 s, Transform tool, Transform[] pimples) AnceScene()
     {
-        Pre("AncePopup", g =>
+        Prefab("AncePopup", g =>
         {
             var p = g.AddComponent<AncePopupController>();
             PopupParts(p);

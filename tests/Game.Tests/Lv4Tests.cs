@@ -53,7 +53,6 @@ public class Lv4Tests : GameTest
     static BasePageManager.Asset[] Assets(BasePageManager.AssetPath folder, params string[] paths) =>
         paths.Select(p => new BasePageManager.Asset { path = p, folder = folder }).ToArray();
 
-    static GameObject PrefabRoot(string path) { var go = new GameObject(path, typeof(RectTransform)); Resources.Register(path, go); return go; }
 
     static void PopupFrame(BasePopUp p, Transform root)
     {
@@ -65,10 +64,10 @@ public class Lv4Tests : GameTest
     static Lv4 Scene(int model = 1)
     {
         GameDataManager.Instance.modelIndex = model;
-        PrefabRoot("BlockLayer2").AddComponent<BlockLayer>();
-        PrefabRoot("Tick");
-        PrefabRoot("SceneLocked").AddComponent<ScenLockedController>().enabled = false; // the lock popup itself is not Lv4's job
-        PrefabRoot("RateUsPopUp").AddComponent<RateUsPopUp>().enabled = false;
+        Prefab("BlockLayer2").AddComponent<BlockLayer>();
+        Prefab("Tick");
+        Prefab("SceneLocked").AddComponent<ScenLockedController>().enabled = false; // the lock popup itself is not Lv4's job
+        Prefab("RateUsPopUp").AddComponent<RateUsPopUp>().enabled = false;
         WaxPopupPrefab();
         NailPopupPrefab();
 
@@ -173,7 +172,7 @@ public class Lv4Tests : GameTest
     // The wax popup prefab: honey, lemon, sugar and the stirrer drop into the bowl; the bowl drops into the microwave.
     static void WaxPopupPrefab()
     {
-        var root = PrefabRoot("Lv4PopupGame");
+        var root = Prefab("Lv4PopupGame");
         var g = root.AddComponent<Lv4PopupGame>();
         PopupFrame(g, root.transform);
         var c = g.container;
@@ -218,7 +217,7 @@ public class Lv4Tests : GameTest
         for (int y = 16; y < 48; y++) for (int x = 16; x < 48; x++) mask.SetPixel(x, y, Color.white);
         System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(art));
         System.IO.File.WriteAllBytes(art, mask.EncodeToPNG());
-        var root = PrefabRoot("Lv4HandNailPopup");
+        var root = Prefab("Lv4HandNailPopup");
         var p = root.AddComponent<Lv4HandNailPopupController>();
         PopupFrame(p, root.transform);
         var c = p.container;

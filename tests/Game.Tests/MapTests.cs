@@ -28,13 +28,12 @@ public class MapTests : GameTest
     static BasePageManager.Asset[] Assets(params string[] paths) =>
         paths.Select(p => new BasePageManager.Asset { path = p, folder = BasePageManager.AssetPath.Resources }).ToArray();
 
-    static GameObject Pre(string path) { var go = new GameObject(path, typeof(RectTransform)); Resources.Register(path, go); return go; }
 
     static GameObject Ui(string name, Transform parent) { var rt = Rect(name, parent); rt.gameObject.AddComponent<Image>(); return rt.gameObject; }
 
     static T Popup<T>(string path, params string[] sprites) where T : BasePopUp
     {
-        var p = Pre(path).AddComponent<T>();
+        var p = Prefab(path).AddComponent<T>();
         p.mask = Ui("Mask", p.transform).GetComponent<Image>();
         p.container = Rect("Container", p.transform);
         p.animDisables = new Graphic[0];
@@ -46,8 +45,8 @@ public class MapTests : GameTest
     // The prefabs the map loads by name: block layers, the unlock particle, the store and the reset popup.
     static void Prefabs()
     {
-        foreach (var n in new[] { "BlockLayer", "BlockLayer2" }) Pre(n).AddComponent<BlockLayer>();
-        Pre("IconParticle");
+        foreach (var n in new[] { "BlockLayer", "BlockLayer2" }) Prefab(n).AddComponent<BlockLayer>();
+        Prefab("IconParticle");
         var iap = Popup<IapPopup>("IapPopup", new[] { "bg_s", "bg_ms", "btn_full", "btn_lv", "btn_item", "btn_noads", "btn_restore", "btn_character", "btn_backstore", "btn_video" }
             .Select(s => "UI/store/" + s + ".png").ToArray());
         foreach (var f in typeof(IapPopup).GetFields().Where(f => !f.IsStatic))

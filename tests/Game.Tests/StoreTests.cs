@@ -10,15 +10,6 @@ using Xunit;
 
 public class StoreTests : GameTest
 {
-    // A prefab: registered first, so its scripts wake only in the copies.
-    static GameObject Template(string path, Action<GameObject> build)
-    {
-        var go = new GameObject(path, typeof(RectTransform));
-        Resources.Register(path, go);
-        build(go);
-        return go;
-    }
-
     static T Popup<T>(GameObject go, params string[] sprites) where T : BasePopUp
     {
         var p = go.AddComponent<T>();
@@ -43,9 +34,9 @@ public class StoreTests : GameTest
     static void StorePrefabs()
     {
         Canvas();
-        Template("BlockLayer", g => g.AddComponent<BlockLayer>());
-        Template("BlockLayer2", g => g.AddComponent<BlockLayer>());
-        Template("IapPopup", g =>
+        Prefab("BlockLayer", g => g.AddComponent<BlockLayer>());
+        Prefab("BlockLayer2", g => g.AddComponent<BlockLayer>());
+        Prefab("IapPopup", g =>
         {
             var p = Popup<IapPopup>(g, "UI/store/bg_s.png", "UI/store/bg_ms.png", "UI/store/btn_full.png", "UI/store/btn_lv.png", "UI/store/btn_item.png",
                 "UI/store/btn_noads.png", "UI/store/btn_restore.png", "UI/store/btn_character.png", "UI/store/btn_backstore.png", "UI/store/btn_video.png");
@@ -196,7 +187,7 @@ public class StoreTests : GameTest
     static Lv2Probe LockedLevel()
     {
         StorePrefabs();
-        Template("SceneLocked", g =>
+        Prefab("SceneLocked", g =>
         {
             var s = g.AddComponent<ScenLockedController>();
             s.mask = Add<Image>("Mask", g.transform);
@@ -272,8 +263,8 @@ public class StoreTests : GameTest
     public void RateUsWhyExplainsNotNowClosesThroughTheCallbackAndRateRatesAndCloses()
     {
         Canvas();
-        Template("BlockLayer2", g => g.AddComponent<BlockLayer>());
-        Template("RateUsPopUp", g =>
+        Prefab("BlockLayer2", g => g.AddComponent<BlockLayer>());
+        Prefab("RateUsPopUp", g =>
         {
             var p = Popup<RateUsPopUp>(g, "UI/Rateus/bg.png", "UI/Rateus/rateus_txt1.png", "UI/Rateus/rateus_txt2.png");
             p.bg = Add<Image>("Bg", p.container);

@@ -49,7 +49,7 @@ public class BasePageManager : MonoBehaviour
     }
 
     // Loads every asset into the dictionaries by path (a Sprites sheet also by "path/spriteName"); a missing
-    // StreamingAssets image is logged and stands as WWW's blank placeholder, as the game has no art here.
+    // StreamingAssets image comes from WWW as a blank placeholder (the game has no art here), a failed load is logged and skipped.
     internal static IEnumerator LoadAll(Asset[] assets, Dictionary<string, Sprite> sprites, Dictionary<string, Texture2D> texs, List<string> added)
     {
         if (assets == null) yield break;
@@ -73,7 +73,7 @@ public class BasePageManager : MonoBehaviour
             }
             var www = new WWW(ResManager.streamingAssetPath + a.path);
             yield return www;
-            if (!string.IsNullOrEmpty(www.error)) Debug.Log("BasePageManager: " + www.error);
+            if (!string.IsNullOrEmpty(www.error)) { Debug.Log("BasePageManager: " + www.error); continue; }
             var tex = a.readable ? www.texture : www.textureNonReadable;
             tex.name = a.path;
             tex.wrapMode = a.warpMode == WrapMode.ClampToEdge ? TextureWrapMode.Clamp : TextureWrapMode.Repeat;
@@ -124,12 +124,12 @@ public class BaseView : MonoBehaviour
         callBack?.Invoke(tex);
     }
 
-    // A missing file still yields WWW's placeholder texture (the game's art is not here), after logging the error.
+    // A missing image comes from WWW as a blank placeholder (the game's art is not here); a failed load gives null.
     static IEnumerator LoadTex(string url, Action<Texture2D> done)
     {
         var www = new WWW(ResManager.streamingAssetPath + url);
         yield return www;
-        if (!string.IsNullOrEmpty(www.error)) Debug.Log("BaseView: " + www.error);
+        if (!string.IsNullOrEmpty(www.error)) { Debug.Log("BaseView: " + www.error); done(null); yield break; }
         var tex = www.textureNonReadable;
         tex.wrapMode = TextureWrapMode.Clamp;
         tex.name = url;

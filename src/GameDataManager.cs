@@ -27,6 +27,19 @@ public class GameDataManager
     public bool isHomeToMap = false;
     public bool isMoreGameBtnClick = false;
     public bool isIapBtnClick = false;
-    // Layer shown under a full-screen ad when the app resumes; null until a scene sets it.
-    public BlockLayerAds blockLayerAds;
+    // Layer shown under a full-screen ad when the app resumes; made once from the "BlockLayerAds"
+    // prefab the first time it is asked for, and kept across scenes.
+    private BlockLayerAds m_blockLayerAds;
+    public BlockLayerAds blockLayerAds
+    {
+        get
+        {
+            if (m_blockLayerAds == null)
+            {
+                m_blockLayerAds = BlockLayerAds.Init("BlockLayerAds");
+                Object.DontDestroyOnLoad(m_blockLayerAds.gameObject);
+            }
+            return m_blockLayerAds;
+        }
+    }
 }

@@ -7,6 +7,7 @@ using UnityEngine;
 public class Lv2UIController : BaseSpaUI {
 
     public Transform[] m_inActiveTools;//非激活状态的道具
+    public RectTransform m_Lv2EyemaskIcons;
     public override void OnInit() {
 		base.OnInit ();
 		ActiveTools (false);
@@ -27,7 +28,7 @@ public class Lv2UIController : BaseSpaUI {
 	}
 
     public void ShowEyemaskIcons() {
-
+		ShowSideBar2nd (m_Lv2EyemaskIcons);
 	}
 
 	

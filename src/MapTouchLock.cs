@@ -124,7 +124,12 @@ public class MapTouchLock : MonoBehaviour {
 
     void ShowIapPopup()
     {
-        
+        Transform dialog = Instantiate<Transform>(Resources.Load<Transform>("IapPopup"));
+        dialog.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform);
+        dialog.localScale = Vector3.one;
+        dialog.localPosition = Vector3.zero;
+
+        dialog.GetComponent<IapPopup>().shopType = this.iapShopType;
     }
 
     void OnUnlock()

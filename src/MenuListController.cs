@@ -9,9 +9,6 @@ public class MenuListController : MonoBehaviour
 
     public void ShowFinishBtn(bool show)
     {
-        if (m_finishBtn != null)
-        {
-            m_finishBtn.gameObject.SetActive(show);
-        }
+        m_finishBtn.gameObject.SetActive(show);
     }
 }

@@ -72,6 +72,12 @@ public class RateUsPopUp : BasePopUp {
 		UnlockManager.instance.SaveRateused();
 
 		PluginManager.Instance.internalSDk.rateUs();
+
+		onCloseEvent.AddListener(() => {
+			if (m_onCloseCallback != null) {
+				m_onCloseCallback(true);
+			}
+		});
 		
 		// Close also resets the level-complete count, so rating and dismissing both restart that
 		// count.

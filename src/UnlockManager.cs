@@ -31,21 +31,19 @@ public class UnlockManager
 
     const string KEY_IAP = "unlock_iap_";            // + full_version / all_content / ...
     const string KEY_MAP_LEVEL = "unlock_map_level";
-    const string KEY_CURRENT_LEVEL = "unlock_current_level";
     const string KEY_SCENE = "unlock_scene_";        // + map item or level package id
     const string KEY_VIDEO = "unlock_video_";        // + id, value: UTC ticks of the video unlock
     const string KEY_RATE_USED = "unlock_rate_used";
     static readonly TimeSpan VIDEO_UNLOCK_TIME = TimeSpan.FromHours(24);
 
-    // Level being played, set when a map node is chosen.
+    // Level being played, set when a map node is chosen; kept in memory only.
     private int m_currentLevel = 0;
 
     /// <summary>
-    /// Loads the saved state; called once at launch.
+    /// Logs the saved state; called once at launch.
     /// </summary>
     public void Init()
     {
-        m_currentLevel = PlayerPrefs.GetInt(KEY_CURRENT_LEVEL, 0);
         Debug.Log("####  UnlockManager Init: full=" + GetUnlockFullVersion() + " content=" + GetUnlockAllContent()
             + " level=" + GetUnlockAllLevel() + " noads=" + GetUnlockNoAds() + " charater=" + GetUnlockAllCharater()
             + " mapLevel=" + GetUnlockMapLevel() + " currentLevel=" + m_currentLevel + "  ####");
@@ -68,18 +66,11 @@ public class UnlockManager
     public void SaveUnlockAllCharater() { SaveIap("all_charater"); }
 
     /// <summary>
-    /// Saves the purchase of a product id; any other id (a gift item) is saved as a permanent
-    /// unlock of that item.
+    /// Saves a gift item's id as a permanent unlock of that item alone; it is never a purchase.
     /// </summary>
     public void SaveById(string id)
     {
-        if (string.IsNullOrEmpty(id)) return;
-        if (id == full_version) SaveUnlockFullVersion();
-        else if (id == all_content) SaveUnlockAllContent();
-        else if (id == all_level) SaveUnlockAllLevel();
-        else if (id == no_ads) SaveUnlockNoAds();
-        else if (id == all_charater) SaveUnlockAllCharater();
-        else SaveMapSceneUnlocked(id);
+        SaveMapSceneUnlocked(id);
     }
 
     public void PrintIAPID()
@@ -111,7 +102,6 @@ public class UnlockManager
     public void SetCurrentLevel(int level)
     {
         m_currentLevel = level;
-        SetAndSave(KEY_CURRENT_LEVEL, level);
     }
 
     //----permanent unlocks of map items and level packages----
@@ -138,7 +128,6 @@ public class UnlockManager
         if (GetUnlockAllLevel()) return true;
         long ticks;
         if (!long.TryParse(PlayerPrefs.GetString(KEY_VIDEO + id, ""), out ticks)) return false;
-        if (ticks < DateTime.MinValue.Ticks || ticks > DateTime.MaxValue.Ticks) return false;
         TimeSpan age = DateTime.UtcNow - new DateTime(ticks, DateTimeKind.Utc);
         return age >= TimeSpan.Zero && age < VIDEO_UNLOCK_TIME;
     }

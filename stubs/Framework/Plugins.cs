@@ -70,9 +70,10 @@ public class PluginManager : MonoBehaviour
         NextFrame(() => callback?.Invoke("network check done"));
     }
 
-    public bool CheckScreenAdIsShowed() => false;
-    public void AdNetworkShows(AdType type) => OnAdsShowHandler?.Invoke(type); // stand-in: an ad of this type goes up, as an ad network would put it (none does here unless a test calls this)
-    public void AdNetworkRemoves(AdType type) { OnAdsWillRemoveHandler?.Invoke(type); OnAdsRemoveHandler?.Invoke(type); } // stand-in: that ad goes away
+    bool m_screenAdShowed; // a full-screen ad is up
+    public bool CheckScreenAdIsShowed() => m_screenAdShowed;
+    public void AdNetworkShows(AdType type) { if (type == AdType.FULLSCREEN_ADS) m_screenAdShowed = true; OnAdsShowHandler?.Invoke(type); } // stand-in: an ad of this type goes up, as an ad network would put it (none does here unless a test calls this)
+    public void AdNetworkRemoves(AdType type) { if (type == AdType.FULLSCREEN_ADS) m_screenAdShowed = false; OnAdsWillRemoveHandler?.Invoke(type); OnAdsRemoveHandler?.Invoke(type); } // stand-in: that ad goes away
 
     public void RemoveAllAds() => Debug.Log("PluginManager: RemoveAllAds");
 

@@ -353,15 +353,18 @@ public class ComponentTests : GameTest
         NoScriptErrors();
     }
 
+    class EnableCount : MonoBehaviour { public int times; void OnEnable() => times++; } // a probe on a prefab: counts each time it goes up
+
     [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void GlobalManagerAsksForTheInterstitialOnResumeUnlessAdsAreRemoved(bool adsRemoved)
+    [InlineData(false, false)]
+    [InlineData(true, false)]
+    [InlineData(false, true)]
+    public void GlobalManagerAsksForTheInterstitialOnResumeUnlessAdsAreRemovedOrOneIsUp(bool adsRemoved, bool adUp)
     {
         PluginManager.Instance.IsAdRemovedByIAP = adsRemoved;
-        Prefab("BlockLayerAds", g => g.AddComponent<BlockLayerAds>());
+        Prefab("BlockLayerAds", g => { g.SetActive(false); g.AddComponent<BlockLayerAds>(); g.AddComponent<EnableCount>(); });
         SceneManager.LoadScene("Home");
-        var block = GameDataManager.Instance.blockLayerAds = BlockLayerAds.Init("BlockLayerAds");
+        if (adUp) PluginManager.Instance.AdNetworkShows(AdType.FULLSCREEN_ADS);
         var gm = ADFix.GlobalManager.Instance;
         Assert.Same(gm, ADFix.GlobalManager.Instance);
         Add<ADFix.GlobalManager>("Second"); Engine.Step();
@@ -370,10 +373,17 @@ public class ComponentTests : GameTest
         gm.onAppResume.AddListener(() => resumed++); gm.onInterstitialWillShow.AddListener(() => willShow++);
         PluginManager.Instance.OnAdsFailedHandler += failed.Add;
         gm.gameObject.SendMessage("OnApplicationWillEnterForeground");
+        SceneManager.LoadScene("Map");
         Run(0.1f);
         Assert.Equal(1, resumed); Assert.Equal(0, willShow);
-        Assert.Equal(adsRemoved ? new AdType[0] : new[] { AdType.FULLSCREEN_ADS }, failed);
-        Assert.False(block.gameObject.activeSelf); // no ad showed: the block layer is taken down
+        bool asked = !adsRemoved && !adUp;
+        Assert.Equal(asked ? new[] { AdType.FULLSCREEN_ADS } : new AdType[0], failed);
+        if (asked)
+        {
+            var layer = GameDataManager.Instance.blockLayerAds; // the one made on resume, kept across the scene load
+            Assert.Equal(1, layer.GetComponent<EnableCount>().times); // shown while the ad was asked for
+            Assert.False(layer.gameObject.activeSelf); // no ad showed: the block layer is taken down
+        }
         NoScriptErrors();
     }
 
@@ -447,7 +457,7 @@ public class ComponentTests : GameTest
         Tap(cam.WorldToScreenPoint(view.m_levelNodes[1].position)); Run(0.2f);
         Assert.Equal(1, Blocks);
         Run(4.2f);
-        Assert.Equal("Lv2", ActiveScene); Assert.Equal(1, PlayerPrefs.GetInt("unlock_current_level", -1));
+        Assert.Equal("Lv2", ActiveScene);
         NoScriptErrors();
     }
 }

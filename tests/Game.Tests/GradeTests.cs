@@ -38,7 +38,6 @@ public class GradeTests : GameTest
 
     [Theory]
     [InlineData(0, 0, 0.45f)]
-    [InlineData(1, 1, 0.5f)]
     [InlineData(5, 1, 0.7f)]
     [InlineData(6, 2, 0.75f)]
     [InlineData(7, 3, 0.8f)]

@@ -127,7 +127,7 @@ public class HomeTests : GameTest
 
         Run(5f);
         Assert.Equal(0, adRequests);
-        Assert.Contains("VO/1-School Date M", AudioManager.Instance.played);
+        Assert.Contains(((string[])typeof(GameAudio).GetField("m_voPaths", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GameAudio.Instance))[0], AudioManager.Instance.played); // voice line 1
         Assert.Contains("Sound/play2", AudioManager.Instance.played);
         Assert.True(ui.logoParticle.isPlaying && ui.playAppearParticle.isPlaying);
         Assert.InRange(ui.logo2.localScale.x, 0.99f, 1.11f);

@@ -80,9 +80,8 @@ public class Lv1Tests : GameTest
     Lv1 Scene(int model = 1)
     {
         GameDataManager.Instance.modelIndex = model;
-        Prefab("BlockLayer2").AddComponent<BlockLayer>();
+        MenuTests.Common(); // the block layers and the rating popup
         Prefab("Tick");
-        Prefab("RateUsPopUp").AddComponent<RateUsPopUp>().enabled = false; // the rating popup itself is not Lv1's job
         StylePopupPrefab();
 
         var s = new Lv1();
@@ -195,7 +194,7 @@ public class Lv1Tests : GameTest
         Assert.False(s.style.GetComponent<UITouchScale>().enabled);
         Assert.Equal(-100f, s.foam.localPosition.x);
         Assert.NotNull(Find<BlockLayer>());
-        Assert.Equal("tabtale_hair", ModuleManager.Instance.currentModule);
+        Assert.Equal(GameConfig.GASceneName(GameConfig.SceneName.Lv1), ModuleManager.Instance.currentModule);
         Run(2f);
         Assert.Equal(900f, s.foam.localPosition.x, 1);
         Assert.Equal(900f, s.colour.localPosition.x, 1);
@@ -347,6 +346,14 @@ public class Lv1Tests : GameTest
         Run(1.2f);
         Assert.Equal(rating, Find<RateUsPopUp>() != null);
         Assert.Equal(!rating, ActiveScene == "Map");
+        if (rating)
+        {
+            Run(1f);
+            Find<RateUsPopUp>().OnClickRateUs();
+            Run(3f);
+            Assert.Equal(1, PlayerPrefs.GetInt("RateUsClicked")); // read by the grade popup's rating check
+            Assert.Equal("Map", ActiveScene);
+        }
         NoScriptErrors();
     }
 

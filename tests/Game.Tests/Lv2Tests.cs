@@ -108,6 +108,10 @@ public class Lv2Tests : GameTest
         ui.m_menuList = menu.transform;
         ui.m_sideBar2nd = Rect("SideBar2nd", canvas);
         ui.m_sideBar2nd.position = new Vector2(80, 160);
+        ui.m_sideBar2ndContent = Rect("Content", ui.m_sideBar2nd);
+        ui.m_sideBar2ndClose = Rect("Close", ui.m_sideBar2nd); Rect("Image", ui.m_sideBar2ndClose); Rect("OK", ui.m_sideBar2ndClose);
+        var eyeBar = ui.m_Lv2EyemaskIcons = Rect("EyemaskIcons", ui.transform);
+        eyeBar.gameObject.SetActive(false);
 
         // The side bar and its tools, in order; swapped-in tools sit inactive beside the ones they replace.
         var bar = s.bar = ui.m_toolSideBar = Rect("SideBar", canvas);
@@ -189,7 +193,7 @@ public class Lv2Tests : GameTest
         }).ToArray();
         s.eyeTools = new[] { 0, 1 }.Select(i =>
         {
-            var t = Tool(i.ToString(), ui.m_sideBar2nd, new Vector2(0, i * 120 - 60));
+            var t = Tool(i.ToString(), eyeBar, new Vector2(0, i * 120 - 60));
             var c = Events<CollisionTriggerTool>(t);
             c.colliders = s.eyePos.Select(p => p.Find("slot").GetComponent<Collider2D>()).ToArray();
             c.onStart.AddListener(v.OnEyeMaskToolStart); c.onHover.AddListener(v.OnEyeMaskToolHover); c.onEnd.AddListener(v.OnEyeMaskToolEnd);
@@ -405,11 +409,14 @@ public class Lv2Tests : GameTest
     }
 
     [Fact]
-    public void TwoEyeMasksAttachThenDroppedOnThePlateTickTheEyeMaskTool()
+    public void TheEyeMaskToolOpensItsIconBarWhoseIconsMaskBothEyesThenDroppedOnThePlateTickTheTool()
     {
         var s = Build();
         Run(2.5f);
         Tap(P(s.eyeIcon)); s.view.OnEyeMaskToolClick(s.eyeIcon);
+        Run(2.5f);
+        Assert.Same(s.ui.m_sideBar2ndContent, s.ui.m_Lv2EyemaskIcons.parent);
+        Assert.True(s.ui.m_Lv2EyemaskIcons.gameObject.activeInHierarchy);
         for (int i = 0; i < 2; i++) { Press(P(s.eyeTools[i])); Move(P(s.eyePos[i])); Release(); Run(1.2f); }
         Assert.True(s.eyePos.All(p => p.GetComponent<SpriteRenderer>().enabled && !p.Find("slot").gameObject.activeSelf));
         Assert.True(s.view.m_eyeblacks.All(e => !e.gameObject.activeSelf));

@@ -123,8 +123,6 @@ public class MapTests : GameTest
         Loading.Create("Map");
     }
 
-    static int CurrentLevel => PlayerPrefs.GetInt("unlock_current_level", -1);
-
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
@@ -148,7 +146,7 @@ public class MapTests : GameTest
         PluginManager.Instance.OnAdsFailedHandler += t => failed++;
         Enter(2, fromHome);
         for (int i = 0; i < 60 && ModuleManager.Instance.currentModule == null; i++) Engine.Step();
-        Assert.Equal("tabtale_map", ModuleManager.Instance.currentModule);
+        Assert.Equal(GameConfig.GASceneName(GameConfig.SceneName.Map), ModuleManager.Instance.currentModule);
         float lv3 = m.max - 2; // the map is put at the next level to play
         Assert.Equal(!fromHome, m.mgr.adsShadow.activeSelf);
         Assert.Equal(fromHome, Math.Abs(m.X - lv3) < 1e-3f);
@@ -227,29 +225,48 @@ public class MapTests : GameTest
         Assert.True(m.X < x - 0.1f, "auto-scroll resumes");
         Tap(m.Screen(5)); // greyed: its collider is off
         Run(2.5f);
-        Assert.Equal(-1, CurrentLevel);
+        Assert.Equal(1f, m.container.localScale.x, 4); // no level started: no zoom
         Tap(m.Screen(3));
-        Run(2.3f);
-        Assert.Equal(2, CurrentLevel);
-        Run(3f);
+        Run(5.3f);
         Assert.Equal(1.3f, m.container.localScale.x, 2);
         Run(1.3f);
         Assert.Equal("Lv3", ActiveScene);
         NoScriptErrors();
     }
 
-    [Fact]
-    public void AVideoLockSwallowsTheTapUntilARewardedVideoUnlocksIt()
+    // Node 5 carries a lock of this type, its image showing the lock's sprite; the tap is swallowed and starts no level.
+    MapTouchLock TapLocked(MapTouchLock.LockType type, IapPopup.IapShopType shop = IapPopup.IapShopType.Full_Level)
     {
-        var adSprite = Sprite.Create(new Texture2D(4, 4), new UnityEngine.Rect(0, 0, 4, 4), Vector2.zero);
+        var sprite = Sprite.Create(new Texture2D(4, 4), new UnityEngine.Rect(0, 0, 4, 4), Vector2.zero);
         MapTouchLock lk = null;
-        Enter(6, wire: mm => { lk = mm.nodes[4].gameObject.AddComponent<MapTouchLock>(); lk.id = "lv5"; lk.lockType = MapTouchLock.LockType.Video; lk.adUnlockSprite = adSprite; });
+        Enter(6, wire: mm => { lk = mm.nodes[4].gameObject.AddComponent<MapTouchLock>(); lk.id = "lv5"; lk.lockType = type; lk.iapShopType = shop; lk.adUnlockSprite = lk.iapUnlockSprite = sprite; });
         Run(1.8f);
-        Assert.Equal(adSprite, lk.lockImg.sprite);
+        Assert.Equal(sprite, lk.lockImg.sprite);
         Tap(m.Screen(5));
         Assert.Contains("sound/button", AudioManager.Instance.played);
         Run(2.5f);
-        Assert.Equal(-1, CurrentLevel); // no level started
+        Assert.Equal(1f, m.container.localScale.x, 4); // no level started: no zoom
+        return lk;
+    }
+
+    [Fact]
+    public void AnIapLockOpensTheStoreOfItsShopTypeAndStaysLockedWhileUnpaid()
+    {
+        var lk = TapLocked(MapTouchLock.LockType.Iap, IapPopup.IapShopType.Full_Decora);
+        var store = Find<IapPopup>();
+        Assert.Equal(IapPopup.IapShopType.Full_Decora, store.shopType);
+        Assert.True(store.miniShop.activeSelf && store.btnMiniDecora.gameObject.activeSelf);
+        store.OnClickMiniItem();
+        Run(0.2f);
+        Assert.False(UnlockManager.instance.GetMapSceneUnlockStatus("lv5"));
+        Assert.NotNull(lk.lockImg);
+        NoScriptErrors();
+    }
+
+    [Fact]
+    public void AVideoLockSwallowsTheTapUntilARewardedVideoUnlocksIt()
+    {
+        var lk = TapLocked(MapTouchLock.LockType.Video);
         var store = Find<IapPopup>();
         Assert.Equal(IapPopup.IapShopType.Full_Level, store.shopType);
         PluginManager.Instance.rewardVideoReady = true;
@@ -260,8 +277,8 @@ public class MapTests : GameTest
         Assert.Null(lk.transform.Find("lockImg"));
         Run(2f);
         Tap(m.Screen(5));
-        Run(2.3f);
-        Assert.Equal(4, CurrentLevel);
+        Run(6.6f);
+        Assert.Equal("Lv5", ActiveScene);
         NoScriptErrors();
     }
 

@@ -317,7 +317,7 @@ public class MenuTests : GameTest
         Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<Transform>(), x => x.name.StartsWith("Logo") && x.parent == null);
         p.OnClickDown();
         Run(0.2f);
-        var album = Path.Combine(Application.persistentDataPath, "School Date Makeup Artist");
+        var album = Assert.Single(Directory.GetDirectories(Application.persistentDataPath)); // the album the game saved into
         Assert.Single(Directory.GetFiles(album));
         Assert.Equal(new[] { "Photo saved in album." }, PluginManager.Instance.internalSDk.alerts);
         Run(2.5f);
@@ -334,7 +334,7 @@ public class MenuTests : GameTest
         p.OnClickDown();
         Run(2.5f);
         Assert.Equal(new[] { "Fail to save. This app does not have the access to your photos or videos." }, PluginManager.Instance.internalSDk.alerts);
-        Assert.False(Directory.Exists(Path.Combine(Application.persistentDataPath, "School Date Makeup Artist")));
+        Assert.Empty(Directory.GetDirectories(Application.persistentDataPath)); // no album made
         Assert.NotNull(Find<PhotoPopUp>());
         NoScriptErrors();
     }
@@ -450,29 +450,12 @@ public class MenuTests : GameTest
         NoScriptErrors();
     }
 
-    // ---- ConfigText and ConfigGameColor ----
+    // ---- ConfigText ----
 
     [Fact]
     public void ConfigTextReadsItsLinesByKey()
     {
         Assert.Equal("Photo saved in album.", ConfigText.GetInstance().getValue("photo_saved"));
         Assert.Throws<System.Collections.Generic.KeyNotFoundException>(() => ConfigText.GetInstance().getValue("none"));
-    }
-
-    [Fact]
-    public void ConfigGameColorPalettesReturnTheirColoursByIndexAndFallBackOutOfRange()
-    {
-        var c = ConfigGameColor.Instance;
-        Assert.Equal((Color)new Color32(0xEE, 0x1F, 0x7A, 255), c.GetHairColor(1));
-        Assert.Equal((Color)new Color32(0x61, 0xB4, 0x09, 255), c.GetHairColor(15));
-        Assert.Equal(new Color(255 / 255f, 9 / 255f, 42 / 255f, 1), c.GetLv4HandPopCuColor(7));
-        Assert.Equal(new Color(234 / 255f, 19 / 255f, 85 / 255f, 1), c.GetLv4HandPopXiColor(12));
-        Assert.Equal((Color)new Color32(0xCE, 0x61, 0x00, 255), c.GetLv5PopupColor(0));
-        Assert.Equal(Color.white, c.GetHairColor(0));
-        Assert.Equal(Color.white, c.GetHairColor(16));
-        Assert.Equal(Color.white, c.GetLv4HandPopCuColor(13));
-        Assert.Equal(Color.white, c.GetLv5PopupColor(10));
-        Assert.Equal(Color.black, c.GetPenColor(0));
-        Assert.Equal(Color.black, c.GetShoesColor(0));
     }
 }

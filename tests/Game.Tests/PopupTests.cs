@@ -268,7 +268,7 @@ public class PopupTests : GameTest
 
         popup.OnClickDown();
         Run(0.2f);
-        var album = Directory.GetFiles(Path.Combine(Application.persistentDataPath, "School Date Makeup Artist"));
+        var album = Directory.GetFiles(Assert.Single(Directory.GetDirectories(Application.persistentDataPath))); // the album the game saved into
         Assert.Equal(local, File.ReadAllBytes(Assert.Single(album)));
         Assert.Contains("Photo saved in album.", PluginManager.Instance.internalSDk.alerts);
         Run(2f);

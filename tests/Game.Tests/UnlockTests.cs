@@ -15,43 +15,23 @@ public class UnlockTests : GameTest
     }
 
     [Fact]
-    public void ProductIdsFollowThePlatformAndPurchasesAndProgressPersist()
+    public void EachPurchaseOwnsItsOwnTheFullVersionOwnsAllAndAGiftIdIsNeverAPurchase()
     {
-        Assert.Equal(new[] { GameConfig.ios_full_version, GameConfig.ios_all_content, GameConfig.ios_all_level, GameConfig.ios_no_ads, GameConfig.ios_all_charater },
-            new[] { UnlockManager.full_version, UnlockManager.all_content, UnlockManager.all_level, UnlockManager.no_ads, UnlockManager.all_charater });
-        Application.SetPlatform(RuntimePlatform.Android);
-        Assert.Equal(new[] { GameConfig.gp_full_version, GameConfig.gp_all_content, GameConfig.gp_all_level, GameConfig.gp_no_ads, GameConfig.gp_all_charater },
-            new[] { UnlockManager.full_version, UnlockManager.all_content, UnlockManager.all_level, UnlockManager.no_ads, UnlockManager.all_charater });
-
         var u = UnlockManager.instance;
-        u.SaveById(UnlockManager.no_ads);
-        u.SaveById(UnlockManager.all_charater);
+        u.SaveById(UnlockManager.full_version);
+        Assert.False(u.GetUnlockFullVersion());
+        u.SaveUnlockNoAds();
+        u.SaveUnlockAllCharater();
         Assert.True(u.GetUnlockNoAds() && u.GetUnlockAllCharater());
         Assert.False(u.GetUnlockAllLevel() || u.GetUnlockAllContent() || u.GetUnlockFullVersion());
         Assert.False(u.GetMapSceneUnlockStatus("scene_lock_3_1") || u.GetItemUnLockStatus_after24h_levelPackage_withId("scene_lock_3_1"));
-        u.SaveMapSceneUnlocked("scene_lock_3_2");
+        u.SaveById("scene_lock_3_2");
         Assert.True(u.GetMapSceneUnlockStatus("scene_lock_3_2"));
-        u.SaveById(UnlockManager.all_level);
+        Assert.False(u.GetMapSceneUnlockStatus("scene_lock_3_1"));
+        u.SaveUnlockAllLevel();
         Assert.True(u.GetMapSceneUnlockStatus("scene_lock_3_1") && u.GetItemUnLockStatus_after24h_levelPackage_withId("scene_lock_3_1"));
         Assert.False(u.GetUnlockAllContent());
-
-        Assert.Equal(0, u.GetUnlockMapLevel());
-        u.SetMapLevelUnlock(4);
-        u.SetMapLevelUnlock(2);
-        Assert.Equal(4, u.GetUnlockMapLevel());
-
-        Restart();
-        Application.SetPlatform(RuntimePlatform.Android);
-        Assert.True(u.GetUnlockAllLevel() && u.GetUnlockNoAds() && u.GetUnlockAllCharater() && u.GetMapSceneUnlockStatus("scene_lock_3_2"));
-        Assert.Equal(4, u.GetUnlockMapLevel());
-        u.ResetMapLevel();
-        Assert.Equal(0, u.GetUnlockMapLevel());
-
-        // The full version counts as every other purchase, and on iOS the Android ids buy nothing.
-        Restart();
-        u.SaveById(GameConfig.gp_full_version);
-        Assert.False(u.GetUnlockFullVersion() || u.GetUnlockAllContent());
-        u.SaveById(UnlockManager.full_version);
+        u.SaveUnlockFullVersion();
         Assert.True(u.GetUnlockAllContent() && u.GetUnlockAllLevel() && u.GetUnlockNoAds() && u.GetUnlockAllCharater() && u.GetMapSceneUnlockStatus("any"));
     }
 

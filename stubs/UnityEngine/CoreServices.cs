@@ -140,7 +140,7 @@ namespace UnityEngine
         }
         public static T[] LoadAll<T>(string path) where T : Object
         {
-            var found = assets.Where(kv => !kv.Key.StartsWith("\0") && (kv.Key.Equals(path, StringComparison.OrdinalIgnoreCase) || kv.Key.StartsWith(path.TrimEnd('/') + "/", StringComparison.OrdinalIgnoreCase)))
+            var found = assets.Where(kv => !kv.Key.StartsWith("\0", StringComparison.Ordinal) && (kv.Key.Equals(path, StringComparison.OrdinalIgnoreCase) || kv.Key.StartsWith(path.TrimEnd('/') + "/", StringComparison.OrdinalIgnoreCase)))
                 .Select(kv => Match(kv.Value, typeof(T)) as T).Where(x => x != null).ToArray();
             return found.Length == 0 && IsArt(typeof(T)) ? new[] { (T)Placeholder(path, typeof(T)) } : found;
         }

@@ -361,8 +361,10 @@ public class PopupTests : GameTest
         {
             var p = g.AddComponent<BasePopUp3>(); p.animType = BasePopUp3.AnimType.TopToCenter;
             p.mask = Img("Mask", g.transform); p.container = Rect("Container", g.transform); p.animDisables = new Graphic[] { p.mask };
-            p.preLoadTextures = new[] { new BasePageManager.Asset { path = "UI/p3.png", folder = BasePageManager.AssetPath.Resources, type = BasePageManager.AssetType.Sprites } };
+            p.preLoadTextures = new[] { new BasePageManager.Asset { path = "UI/p3.png", folder = BasePageManager.AssetPath.Resources, type = BasePageManager.AssetType.Sprites },
+                new BasePageManager.Asset { path = "UI/p3icons", folder = BasePageManager.AssetPath.Resources, type = BasePageManager.AssetType.FolderSprites } };
         });
+        var icons = new[] { "star", "heart" }.Select(n => { var i = Sprite.Create(new Texture2D(4, 4), new UnityEngine.Rect(0, 0, 4, 4), Vector2.zero); i.name = n; Resources.Register("UI/p3icons/" + n, i); return i; }).ToArray();
         string events = "";
         var p2 = BasePopUp2.Show<BasePopUp2>("Popup2");
         p2.onShowEvent.AddListener(() => events += "show2 "); p2.onCloseEvent.AddListener(() => events += "close2 ");
@@ -383,6 +385,7 @@ public class PopupTests : GameTest
         Assert.Equal("show2 show3 ", events);
         Assert.Equal(new Color(1, 1, 1, 1), p3.mask.color); Assert.Equal(0f, p3.container.anchoredPosition.y, 2);
         Assert.NotNull(p3.loadedSprite["UI/p3.png"]);
+        Assert.Equal(icons, new[] { "star", "heart" }.Select(n => p3.loadedSprite["UI/p3icons/" + n]));
 
         p2.Close(); p3.Close();
         Engine.Step();

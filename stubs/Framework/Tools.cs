@@ -320,7 +320,8 @@ public class FoamCleanTool : CoverTool<FoamCleanTool>
     protected override float Rate => 0.8f;
 }
 
-// Scribbles onto (or erases) its checker's area (its painter when it has one); complete when check.Progress reaches Rate.
+// Scribbles onto (or erases) its checker's area (its painter when it has one; a scribble with a sourceTex paints that
+// texture's pixels); complete when check.Progress reaches Rate.
 public abstract class PaintTool<T> : BaseTool where T : PaintTool<T>
 {
     [Serializable] public class ToolEvent : UnityEvent<T> { }
@@ -329,6 +330,7 @@ public abstract class PaintTool<T> : BaseTool where T : PaintTool<T>
     bool m_done;
     protected abstract float Rate { get; }
     protected abstract bool Erase { get; }
+    protected virtual Texture2D Source => null;
 
     internal override void OnToolStart() => onStart.Invoke((T)this);
     internal override void OnToolEnd() => onEnd.Invoke((T)this);
@@ -336,7 +338,7 @@ public abstract class PaintTool<T> : BaseTool where T : PaintTool<T>
     {
         if (!check) return;
         float before = check.Progress;
-        check.Mark(world, Erase);
+        check.Mark(world, Erase, Source);
         int g = Grow(before, check.Progress, Rate, ref m_done);
         if (g > 0) onProgress.Invoke((T)this);
         if (g == 2) onComplete.Invoke((T)this);
@@ -349,6 +351,7 @@ public class ScribbleTool : PaintTool<ScribbleTool>
     public float completeRate = 0.8f;
     protected override float Rate => completeRate;
     protected override bool Erase => false;
+    protected override Texture2D Source => sourceTex;
 }
 
 public class ScribbleCleanTool : PaintTool<ScribbleCleanTool>
@@ -366,15 +369,15 @@ public class PaintCompleteChecker : MonoBehaviour
     public float Progress => painter ? painter.Cover.Progress : m_cover.Progress;
     public void Reset() { if (painter) painter.ClearCanvas(); else m_cover.Clear(); }
 
-    internal void Mark(Vector2 world, bool erase)
+    internal void Mark(Vector2 world, bool erase, Texture2D source)
     {
-        if (painter) painter.PaintWorld(world, erase);
+        if (painter) painter.PaintWorld(world, erase, source);
         else m_cover.Mark(ToolUtil.WorldRect(transform), world, 0.2f);
     }
 }
 
-// Paints penColor (or erases) into renderTexture, a canvas the size of sourceTexture laid over this object's area;
-// pixels where maskTexture is transparent stay unpainted.
+// Paints penColor (or a scribble's sourceTex, its pixel under the brush) or erases into renderTexture, a canvas the size
+// of sourceTexture laid over this object's area; pixels where maskTexture is transparent stay unpainted.
 public class RenderTexturePainter : MonoBehaviour
 {
     public enum PaintType { DrawLine, Erase }
@@ -424,7 +427,7 @@ public class RenderTexturePainter : MonoBehaviour
     }
 
     // Stamps a line from the last point of this stroke to w.
-    internal void PaintWorld(Vector2 w, bool erase)
+    internal void PaintWorld(Vector2 w, bool erase, Texture2D brush = null)
     {
         if (!isInited) Init();
         var area = ToolUtil.WorldRect(transform);
@@ -435,12 +438,12 @@ public class RenderTexturePainter : MonoBehaviour
         {
             var p = Vector2.Lerp(from, w, s / (float)steps);
             Cover.Mark(area, p, r);
-            Stamp(area, p, r, erase);
+            Stamp(area, p, r, erase, brush);
         }
         m_last = w;
     }
 
-    void Stamp(Rect area, Vector2 p, float r, bool erase)
+    void Stamp(Rect area, Vector2 p, float r, bool erase, Texture2D brush)
     {
         if (area.width <= 0 || area.height <= 0) return;
         int W = renderTexture.width, H = renderTexture.height;
@@ -452,7 +455,7 @@ public class RenderTexturePainter : MonoBehaviour
             {
                 if ((x - u) * (x - u) + (y - v) * (y - v) > rp * rp) continue;
                 if (maskTexture && maskTexture.GetPixel(x * maskTexture.width / W, y * maskTexture.height / H).a <= 0) continue;
-                pix[y * W + x] = col;
+                pix[y * W + x] = brush ? (Color32)brush.GetPixel(x * brush.width / W, y * brush.height / H) : col;
             }
     }
 }

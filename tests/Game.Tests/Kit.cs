@@ -87,6 +87,18 @@ public abstract class GameTest : IDisposable
         return go;
     }
 
+    // A PNG the game loads from its StreamingAssets folder: size x size pixels, fill over [from, to) on both axes, clear elsewhere.
+    protected static void Art(string path, int size, Color32 fill, int from = 0, int to = int.MaxValue)
+    {
+        var px = new byte[size * size * 4];
+        for (int y = Math.Max(0, from); y < Math.Min(size, to); y++)
+            for (int x = Math.Max(0, from); x < Math.Min(size, to); x++) { int i = (y * size + x) * 4; px[i] = fill.r; px[i + 1] = fill.g; px[i + 2] = fill.b; px[i + 3] = fill.a; }
+        var file = Path.Combine(AppContext.BaseDirectory, "StreamingAssets", path);
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        using var f = File.Create(file);
+        new StbImageWriteSharp.ImageWriter().WritePng(px, size, size, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, f);
+    }
+
     protected static void Run(float seconds) => Engine.Run(seconds);
 
     protected static void NoScriptErrors() => Assert.Empty(Engine.exceptions);

@@ -21,6 +21,15 @@ public class Lv3Tests : GameTest
     static Vector2 ScreenOf(Vector3 world) => Camera.main.WorldToScreenPoint(world);
     static Texture Tex(SpriteRenderer sr) => sr.sprite ? sr.sprite.texture : null;
 
+    // The middle pixel of a painter's canvas, read back as the game reads a render texture.
+    static Color32 Middle(RenderTexturePainter painter)
+    {
+        var rt = RenderTexture.active = painter.renderTexture;
+        var t = new Texture2D(rt.width, rt.height); t.ReadPixels(new UnityEngine.Rect(0, 0, rt.width, rt.height), 0, 0);
+        RenderTexture.active = null;
+        return t.GetPixel(rt.width / 2, rt.height / 2);
+    }
+
     static bool Ticked(Transform t)
     {
         for (int i = 0; i < t.childCount; i++) if (t.GetChild(i).name.StartsWith("Tick")) return true;
@@ -178,7 +187,7 @@ public class Lv3Tests : GameTest
             p.preLoadTextures = new[] { new BasePageManager.Asset { path = mc + "eyeshadow/1.png", folder = Streaming, type = BasePageManager.AssetType.Texture2D } };
             var c = p.container;
             p.secondContent = Rect("Second", c);
-            p.m_eyeIcons = Bar("EyeIcons", c, "2"); p.m_eyeshadowIcons = Bar("ShadowIcons", c, "3", "0"); p.m_eyelashIcons = Bar("LashIcons", c, "1");
+            p.m_eyeIcons = Bar("EyeIcons", c, "2"); p.m_eyeshadowIcons = Bar("ShadowIcons", c, "3", "0", "2"); p.m_eyelashIcons = Bar("LashIcons", c, "1");
             p.m_eye = Sr("Eye", c); p.m_eyelash = Sr("Lash", c);
             p.m_model = Rect("Model", c).gameObject.AddComponent<Image>(); p.m_eyebrow = Rect("Brow", c).gameObject.AddComponent<Image>();
             var paint = Go("Paint", c); paint.AddComponent<BoxCollider2D>().size = new Vector2(2, 2);
@@ -199,17 +208,23 @@ public class Lv3Tests : GameTest
     public void EyeMakeupPopupPicksEyeballShadowAndLashAndClosingCopiesThemOntoBothEyesTicksAndOpensTheLipSlot()
     {
         var s = Lv3();
+        Color32 blue = new Color32(60, 120, 220, 255), rose = new Color32(200, 40, 90, 255);
+        Art("MC/EyeMakeupPopGame/eyeshadow/2.png", 4, blue); Art("MC/EyeMakeupPopGame/eyeshadow/3.png", 4, rose);
         var p = OpenEyePopup(s);
         Assert.Same(p.secondContent, p.m_eyeIcons.parent);
         p.OnEyeIconsClick(p.m_eyeIcons.GetChild(0));
         p.OnBenchClick(2); Run(0.6f);
-        p.OnEyeshadowIconsClick(p.m_eyeshadowIcons.GetChild(0));
-        DragTo(p.m_eyeshadowTool, Vector3.zero, 0.2f); Run(0.5f);
+        foreach (var (icon, colour) in new[] { (2, blue), (0, rose) })
+        {
+            p.OnEyeshadowIconsClick(p.m_eyeshadowIcons.GetChild(icon)); Run(0.1f);
+            DragTo(p.m_eyeshadowTool, Vector3.zero, 0.2f); Run(0.5f);
+            Assert.Equal(colour, Middle(p.m_paintCanvas));
+        }
         Assert.True(p.m_eyeshadowTool.GetComponent<PaintCompleteChecker>().Progress > 0);
         Assert.Equal("MC/EyeMakeupPopGame/eyeshadow/3.png", p.m_eyeshadowTool.GetComponent<ScribbleTool>().sourceTex.name);
         p.OnBenchClick(3); p.OnEyelashIconsClick(p.m_eyelashIcons.GetChild(0)); Run(0.3f);
         Assert.True(p.m_finishAll); Assert.True(p.m_closeOKImage.gameObject.activeSelf);
-        Sprite eye = p.m_eye.sprite, lash = p.m_eyelash.sprite; var painted = p.m_paintCanvas.renderTexture;
+        Sprite eye = p.m_eye.sprite, lash = p.m_eyelash.sprite; var source = p.m_paintCanvas.sourceTexture;
         Assert.Equal("MC/EyeMakeupPopGame/eyeball/2.png", eye.texture.name);
         Assert.Equal("MC/EyeMakeupPopGame/eyelash/1.png", lash.texture.name);
         p.OnClickClose(); Run(2.5f);
@@ -217,8 +232,7 @@ public class Lv3Tests : GameTest
         var v = s.view;
         Assert.Same(eye, v.m_popgameLeftEye.sprite); Assert.Same(eye, v.m_popgameRightEye.sprite);
         Assert.Same(lash, v.m_popgameLeftEyelash.sprite); Assert.Same(lash, v.m_popgameRightEyelash.sprite);
-        Assert.Same(painted, v.m_popgameLeftEyeshadow.canvasMat.GetTexture("_RenderTex"));
-        Assert.Same(painted, v.m_popgameRightEyeshadow.canvasMat.GetTexture("_RenderTex"));
+        Assert.All(new[] { v.m_popgameLeftEyeshadow, v.m_popgameRightEyeshadow }, e => Assert.Same(source, e.sourceTexture));
         Assert.True(Ticked(s.tools[1])); Assert.Equal(1, TickController.Instance.GetCount());
         Assert.False(Touch(s.tools[1]).enabled);
         Assert.True(Touch(s.tools[2]).enabled); Assert.Equal(Color.white, Target(s.tools[2]).color);

@@ -158,6 +158,14 @@ internal static class UIHit
         return top;
     }
 
+    // A press at screen p falls on t's rect, and nothing above t takes it.
+    internal static bool Pressed(Transform t, Vector2 p)
+    {
+        if (!RectTransformUtility.RectangleContainsScreenPoint(t as RectTransform, p, null)) return false;
+        var top = Top(p);
+        return top == null || Under(top.transform, t);
+    }
+
     internal static bool Under(Transform t, Transform root)
     {
         for (; t != null; t = t.parent) if (t == root) return true;

@@ -25,12 +25,7 @@ public class UGUIDrag : MonoBehaviour
     // Where the drag target is, in the world of sprites and colliders.
     internal virtual Vector2 TargetWorld => UIHit.ToWorld(Target.position);
     internal virtual Vector3 PointerPos(Vector2 screen) => screen;
-    internal virtual bool Hit(Vector2 screen)
-    {
-        if (!RectTransformUtility.RectangleContainsScreenPoint(transform as RectTransform, screen, null)) return false;
-        var top = UIHit.Top(screen);
-        return top == null || UIHit.Under(top.transform, transform);
-    }
+    internal virtual bool Hit(Vector2 screen) => UIHit.Pressed(transform, screen);
 
     protected virtual void Update()
     {

@@ -1,4 +1,5 @@
 // Stands in for the studio framework's widgets: SpriteMask, Particle2DSystem, Particle2DUGUI, SpriteLayerInputManager, UITouchLock, UITouchScale, ToolIconButton, MoreGameButton, JumpingNumberTextController.
+using System;
 using System.Collections;
 using DG.Tweening;
 using UnityEngine;
@@ -75,19 +76,23 @@ public class UITouchLock : MonoBehaviour
     public void Unlock() { isLocked = false; if (lockIcon) lockIcon.SetActive(false); }
 }
 
-// Shrinks its object while pressed and springs back on release.
+// Shrinks its object while pressed and springs back on release. A press on it (when nothing above it takes the press)
+// while it is enabled raises onTouchDown with it.
 public class UITouchScale : MonoBehaviour
 {
+    [Serializable] public class TouchEvent : UnityEvent<UITouchScale> { }
+    public TouchEvent onTouchDown = new TouchEvent();
     Vector3 m_base;
     bool m_down;
 
     void Update()
     {
-        if (!m_down && Input.GetMouseButtonDown(0) && RectTransformUtility.RectangleContainsScreenPoint(transform as RectTransform, Input.mousePosition, null))
+        if (!m_down && Input.GetMouseButtonDown(0) && UIHit.Pressed(transform, Input.mousePosition))
         {
             m_down = true;
             m_base = transform.localScale;
             transform.DOScale(m_base * 0.9f, 0.1f);
+            onTouchDown.Invoke(this);
         }
         else if (m_down && !Input.GetMouseButton(0)) Release();
     }

@@ -119,8 +119,8 @@ public class Lv1Tests : GameTest
         hc.onStart.AddListener(t => v.OnHufasuCleanToolStart(t.transform)); hc.onHover.AddListener(v.OnHufasuCleanToolHover); hc.onEnd.AddListener(t => v.OnHufasuCleanToolEnd(t.transform));
         var dr = DragTool<CollisionTriggerTool>(s.dray); dr.colliders = hc.colliders;
         dr.onStart.AddListener(t => v.OnDrayToolStart()); dr.onHover.AddListener(v.OnDrayToolHover); dr.onEnd.AddListener(t => v.OnDrayToolEnd());
-        s.style.gameObject.AddComponent<UITouchScale>(); s.style.gameObject.AddComponent<Button>().onClick.AddListener(() => v.OnHairStyleToolClick(s.style));
-        s.colour.gameObject.AddComponent<UITouchScale>(); s.colour.gameObject.AddComponent<Button>().onClick.AddListener(() => v.OnHairColorToolClick(s.colour));
+        s.style.gameObject.AddComponent<UITouchScale>().onTouchDown.AddListener(t => v.OnHairStyleToolClick(t.transform));
+        s.colour.gameObject.AddComponent<UITouchScale>().onTouchDown.AddListener(t => v.OnHairColorToolClick(t.transform));
 
         var bar2 = Rect("SideBar2nd", ui);
         s.close = Rect("Close", bar2); Rect("Image", s.close); Rect("OK", s.close);
@@ -155,6 +155,7 @@ public class Lv1Tests : GameTest
     }
 
     Lv1 Enter(int model = 1) { var s = Scene(model); Run(2.5f); return s; }
+    Lv1 Dried() { var s = Enter(); Foam(s); Rinse(s); Conditioner(s); Dry(s); return s; }
 
     // Pointer gestures (screen pixels): press on a tool and bring it to the head; rub the head row by row; let go.
     static void Grab(Transform tool)
@@ -170,9 +171,9 @@ public class Lv1Tests : GameTest
     static void Rinse(Lv1 s) { Grab(s.foamClean); Rub(); Release(); }
     static void Conditioner(Lv1 s) { Grab(s.hufasu); Run(4.3f); Release(6.5f); Grab(s.hufasuClean); Run(4.3f); Release(); }
     static void Dry(Lv1 s) { Grab(s.dray); Run(4.3f); Release(); }
-    static Lv1PopupGameController OpenStyles(Lv1 s) { s.style.GetComponent<Button>().OnPointerClick(null); Run(2f); return Find<Lv1PopupGameController>(); }
+    static Lv1PopupGameController OpenStyles(Lv1 s) { Tap(s.style.position); Run(2f); return Find<Lv1PopupGameController>(); }
     static void PickStyle(Lv1 s, int n) { var p = OpenStyles(s); p.OnItemClick(p.m_scrollIcons2.Find(n.ToString())); Run(2.5f); }
-    static void OpenColours(Lv1 s) { s.colour.GetComponent<Button>().OnPointerClick(null); Run(2.5f); }
+    static void OpenColours(Lv1 s) { Tap(s.colour.position); Run(2.5f); }
     static void CloseColours(Lv1 s) { s.close.GetComponent<Button>().OnPointerClick(null); Run(1f); }
 
     static int Ticks => TickController.Instance.GetCount();
@@ -267,6 +268,7 @@ public class Lv1Tests : GameTest
     {
         var s = Enter();
         Foam(s); Rinse(s); Conditioner(s);
+        Assert.Null(OpenStyles(s));
         Grab(s.dray);
         bool[] Shown() => s.wet.Select(h => h.gameObject.activeSelf).ToArray();
         Run(1.3f); Assert.Equal(new[] { false, false, true }, Shown());
@@ -277,20 +279,20 @@ public class Lv1Tests : GameTest
         Release();
         Assert.Equal(3, Ticks);
         Assert.True(Ticked(s.dray));
-        Assert.True(s.style.GetComponent<UITouchScale>().enabled);
         Assert.Equal(Grey, TargetColor(s.colour));
+        Assert.NotNull(OpenStyles(s));
         NoScriptErrors();
     }
 
     [Fact]
     public void TheStylePopupLoadsThePickedStyleAndSavesItWhileItsCloseButtonChangesNothing()
     {
-        var s = Enter();
+        var s = Dried();
         OpenStyles(s).OnClickClose(); Run(2.5f);
         Assert.Null(Find<Lv1PopupGameController>());
         Assert.False(PlayerPrefs.HasKey("Hair_index"));
         Assert.False(s.hair.gameObject.activeSelf);
-        Assert.Equal(0, Ticks);
+        Assert.Equal(3, Ticks);
 
         PickStyle(s, 3);
         Assert.Null(Find<Lv1PopupGameController>());
@@ -307,19 +309,19 @@ public class Lv1Tests : GameTest
     [Fact]
     public void AColourIconTintsTheHairAndSavesItAndClosingTheBarTicks()
     {
-        var s = Enter();
+        var s = Dried();
         PickStyle(s, 2);
         OpenColours(s); CloseColours(s);
-        Assert.Equal(1, Ticks);
+        Assert.Equal(4, Ticks);
         OpenColours(s);
         Assert.Equal(s.ui.m_sideBar2ndContent, s.icons.parent);
         s.ui.OnHairColorIconsClick(s.icons.Find("3"));
         Assert.Equal(ConfigGameColor.Instance.GetHairColor(3), s.hair.color);
         Assert.Equal(3, PlayerPrefs.GetInt("Hair_color_index"));
         Assert.True(s.close.Find("OK").gameObject.activeSelf);
-        Assert.Equal(1, Ticks);
+        Assert.Equal(4, Ticks);
         CloseColours(s);
-        Assert.Equal(2, Ticks);
+        Assert.Equal(5, Ticks);
         Assert.True(Ticked(s.colour));
         NoScriptErrors();
     }
@@ -330,8 +332,8 @@ public class Lv1Tests : GameTest
     public void TheFifthTickFinishesTheLevelThenRatesOnEveryThirdEntryOrGoesToTheMap(int earlierEntries, bool rating)
     {
         GameDataManager.Instance.rateusCount = earlierEntries;
-        var s = Enter();
-        Foam(s); Rinse(s); Conditioner(s); Dry(s); PickStyle(s, 5);
+        var s = Dried();
+        PickStyle(s, 5);
         Assert.Equal(4, Ticks);
         Assert.False(s.finishBtn.gameObject.activeSelf);
         OpenColours(s);

@@ -162,7 +162,7 @@ public class Lv2Tests : GameTest
         s.mask = Tool("Tool_mask", bar, new Vector2(0, -180));
         s.mask.GetComponent<UGUIDrag>().enabled = false;
         s.mask.Find("Target").gameObject.SetActive(false);
-        s.mask.gameObject.AddComponent<UITouchScale>();
+        s.mask.gameObject.AddComponent<UITouchScale>().onTouchDown.AddListener(v.OnMaskToolTouchDown);
         var scr = Events<ScribbleTool>(s.mask); scr.enabled = false; scr.check = check;
         scr.onStart.AddListener(v.OnMaskToolStart); scr.onEnd.AddListener(_ => v.OnMaskToolEnd());
         scr.onProgress.AddListener(v.OnMaskToolProgress); scr.onComplete.AddListener(v.OnMaskToolComplete);
@@ -176,7 +176,7 @@ public class Lv2Tests : GameTest
         s.eyeIcon = Rect("Tool_eyemask", bar);
         s.eyeIcon.localPosition = new Vector2(0, -300);
         s.eyeIcon.gameObject.AddComponent<Image>();
-        s.eyeIcon.gameObject.AddComponent<UITouchScale>();
+        s.eyeIcon.gameObject.AddComponent<UITouchScale>().onTouchDown.AddListener(t => v.OnEyeMaskToolClick(t.transform));
         s.eyePos = new[] { 340f, 460f }.Select(x =>
         {
             var p = Spr("EyeMaskPos", null, new Vector2(x, 440), 60, 40, false).transform;
@@ -377,7 +377,7 @@ public class Lv2Tests : GameTest
         Run(2.5f);
         foreach (var t in new[] { s.foamClean, s.brow, s.ance2, s.nose }) TickController.Instance.AddTo(t);
         s.ui.ActiveTools(true, 5);
-        Tap(P(s.mask)); s.view.OnMaskToolTouchDown(s.mask.GetComponent<UITouchScale>());
+        Tap(P(s.mask));
         Run(1.5f);
         var popup = Find<MakeMaskPopupController>();
         Assert.NotNull(popup);
@@ -409,7 +409,7 @@ public class Lv2Tests : GameTest
     {
         var s = Build();
         Run(2.5f);
-        Tap(P(s.eyeIcon)); s.view.OnEyeMaskToolClick(s.eyeIcon);
+        Tap(P(s.eyeIcon));
         for (int i = 0; i < 2; i++) { Press(P(s.eyeTools[i])); Move(P(s.eyePos[i])); Release(); Run(1.2f); }
         Assert.True(s.eyePos.All(p => p.GetComponent<SpriteRenderer>().enabled && !p.Find("slot").gameObject.activeSelf));
         Assert.True(s.view.m_eyeblacks.All(e => !e.gameObject.activeSelf));

@@ -123,7 +123,7 @@ public class Lv4Tests : GameTest
         ui.m_toolSideBar = bar;
         s.waxTool = UI("Tool_lazi", bar, 100, 300);
         UI("Target", s.waxTool, 0, 0, true);
-        Btn(s.waxTool, () => v.OnTuomaolaToolTouch(s.waxTool));
+        s.waxTool.gameObject.AddComponent<UITouchScale>().onTouchDown.AddListener(t => v.OnTuomaolaToolTouch(t.transform));
         var wax2 = DragTool("Tool_lazi2", bar, 100, 300, s.strip);
         wax2.onHover.AddListener(v.OnLazhiToolHover);
         s.waxTool2 = wax2.transform; s.waxTool2.gameObject.SetActive(false);
@@ -133,8 +133,7 @@ public class Lv4Tests : GameTest
         posun.onStart.AddListener(v.OnPosunZhijiaToolStart); posun.onHover.AddListener(v.OnPosunZhijiaToolHover); posun.onEnd.AddListener(t => v.OnPosunZhijiaToolEnd());
         var sticker = UI("Tool_zhijiajian", bar, 100, -150, true);
         UI("Target", sticker, 0, 0, true);
-        sticker.gameObject.AddComponent<UITouchScale>();
-        s.stickerBtn = sticker; Btn(sticker, () => v.OnZhijiajianToolTouch(sticker));
+        s.stickerBtn = sticker; sticker.gameObject.AddComponent<UITouchScale>().onTouchDown.AddListener(t => v.OnZhijiajianToolTouch(t.transform));
         var polish = DragTool("Tool_zhijiayou", bar, 100, -300, s.nails);
         polish.onHover.AddListener(v.OnZhijiayouToolHover);
         ui.m_inActiveTools = new Transform[] { dirty.transform, posun.transform, sticker, polish.transform };
@@ -292,7 +291,7 @@ public class Lv4Tests : GameTest
     static Lv4PopupGame WaxPopup(Lv4 s, bool bakeFull)
     {
         Run(2f);
-        Click(s.waxTool);
+        Tap(At(s.waxTool));
         Run(2f);
         var g = Find<Lv4PopupGame>();
         var bowl = g.container.Find("BowlZone");
@@ -336,7 +335,7 @@ public class Lv4Tests : GameTest
     {
         var s = Scene();
         Run(2f);
-        Click(s.waxTool);
+        Tap(At(s.waxTool));
         Run(2f);
         Click(Find<Lv4PopupGame>().m_closeBtn);
         Run(2.5f);
@@ -409,13 +408,13 @@ public class Lv4Tests : GameTest
         var s = Scene();
         Run(2f);
         s.ui.ActiveTools(true, 4);
-        Click(s.stickerBtn);
+        Tap(At(s.stickerBtn));
         Run(2f);
         Assert.Equal(s.ui.m_sideBar2ndContent, s.stickerIcons.parent);
         Click(s.barClose);            // closed without a pick: nothing done
         Run(1.2f);
         Assert.Equal(0, Ticks);
-        Click(s.stickerBtn);
+        Tap(At(s.stickerBtn));
         Run(2f);
         Click(s.stickerIcons, "0");             // "no sticker": hides it, bar stays open
         Assert.False(s.view.m_zhijiajian.enabled);
@@ -519,7 +518,7 @@ public class Lv4Tests : GameTest
         Run(2f);
         for (int i = 0; i < 4; i++) TickController.Instance.AddTo(Go("Done" + i).transform);   // the four earlier steps
         s.ui.ActiveTools(true, 4);
-        Click(s.stickerBtn);
+        Tap(At(s.stickerBtn));
         Run(2f);
         Click(s.stickerIcons, "1");
         Click(s.barClose);

@@ -146,7 +146,7 @@ public class PluginManager : MonoBehaviour
         {
             string dir = Path.Combine(Application.persistentDataPath, album);
             Directory.CreateDirectory(dir);
-            string file = Path.Combine(dir, "image_" + DateTime.Now.ToString("yyyyMMdd_HHmmss_fff") + ".png");
+            string file = Path.Combine(dir, "image_" + DateTime.Now.ToString("yyyyMMdd_HHmmss_fff") + ".jpg");
             using (var f = File.Create(file)) f.Write(bytes, 0, Math.Min(length, bytes.Length));
             Debug.Log("PluginManager: SaveImage " + file);
             m_pm.NextFrame(() => m_pm.OnImageSaveSuccessed?.Invoke());

@@ -320,6 +320,7 @@ public class MenuTests : GameTest
         var album = Path.Combine(Application.persistentDataPath, "School Date Makeup Artist");
         Assert.Single(Directory.GetFiles(album));
         Assert.Equal(new[] { "Photo saved in album." }, PluginManager.Instance.internalSDk.alerts);
+        Assert.EndsWith(".jpg", Directory.GetFiles(album)[0]);
         Run(2.5f);
         Assert.Null(Find<PhotoPopUp>());
         NoScriptErrors();

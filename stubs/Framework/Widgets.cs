@@ -18,23 +18,13 @@ public class SpriteMask : MonoBehaviour
     }
 }
 
-// A burst that shows its object for a second (no particles are drawn here).
+// A burst: Play shows its object and plays the particle systems under it (no particles are drawn here).
 public class Particle2DSystem : MonoBehaviour
 {
-    public bool isPlaying { get; private set; }
-    float m_left;
-
     public void Play()
     {
         gameObject.SetActive(true);
-        isPlaying = true;
-        m_left = 1f;
         foreach (var ps in GetComponentsInChildren<ParticleSystem>()) ps.Play();
-    }
-
-    void Update()
-    {
-        if (isPlaying && (m_left -= Time.deltaTime) <= 0) isPlaying = false;
     }
 }
 
@@ -67,13 +57,10 @@ public class SpriteLayerInputManager : MonoBehaviour
     }
 }
 
-// A lock over a UI item; Unlock hides the lock.
+// A lock over a UI item, locking while enabled; Unlock lifts it.
 public class UITouchLock : MonoBehaviour
 {
-    public bool isLocked = true;
-    public GameObject lockIcon;
-
-    public void Unlock() { isLocked = false; if (lockIcon) lockIcon.SetActive(false); }
+    public void Unlock() => enabled = false;
 }
 
 // Shrinks its object while pressed and springs back on release. A press on it (when nothing above it takes the press)
@@ -104,12 +91,10 @@ public class UITouchScale : MonoBehaviour
 // A sidebar tool icon that may be locked (lockIcon shown); Unlock(anim) removes the lock, popping it when anim.
 public class ToolIconButton : MonoBehaviour
 {
-    public bool isLocked;
     public GameObject lockIcon;
 
     public void Unlock(bool anim)
     {
-        isLocked = false;
         if (!lockIcon) return;
         if (!anim) { lockIcon.SetActive(false); return; }
         lockIcon.transform.DOScale(0f, 0.3f).OnComplete(() => lockIcon.SetActive(false));

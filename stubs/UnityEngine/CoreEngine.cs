@@ -28,7 +28,6 @@ namespace UnityEngine
     {
         internal int readyFrame; internal Action onDone;
         public bool isDone { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
         internal void Finish() { isDone = true; onDone?.Invoke(); completed?.Invoke(this); }
     }
@@ -38,8 +37,6 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1;
     }
 
@@ -69,11 +66,10 @@ namespace UnityEngine
         {
             inStep = true;
             frameCount++;
-            Time.unscaledDeltaTime = dt; Time.unscaledTime += dt;
             Time.deltaTime = dt * Time.timeScale; Time.time += Time.deltaTime;
             Input.BeginFrame();
             foreach (var op in pendingOps.ToArray())
-                if (frameCount >= op.readyFrame && op.allowSceneActivation) { pendingOps.Remove(op); Guard(op.Finish); }
+                if (frameCount >= op.readyFrame) { pendingOps.Remove(op); Guard(op.Finish); }
             foreach (var mb in behaviours.ToArray())
                 if (!mb.started && mb.awoken && Active(mb)) { mb.started = true; Send(mb, "Start"); }
             foreach (var mb in behaviours.ToArray()) if (mb.started && Active(mb)) Send(mb, "Update");
@@ -109,7 +105,7 @@ namespace UnityEngine
             foreach (var g in objects) { g.destroyed = true; foreach (var c in g.comps) c.destroyed = true; }
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); pendingOps.Clear(); exceptions.Clear();
             pendingLoad = null; frameCount = 0; stopped = false; inStep = false;
-            Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = 0; Time.timeScale = 1;
+            Time.time = Time.deltaTime = 0; Time.timeScale = 1;
             Input.Clear(); Resources.Clear(); SceneManager.Clear(); PlayerPrefs.Clear(); Screen.SetResolution(1024, 768, true);
             AudioListener.volume = 1; AudioListener.pause = false; Application.Clear();
             DG.Tweening.DOTween.StandInReset();

@@ -31,7 +31,6 @@ namespace UnityEngine
             var g = target as GameObject ?? (target as Component)?.gameObject;
             if (g != null) g.transform.root.gameObject.keep = true;
         }
-        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => Engine.SceneObjects(true).SelectMany(g => g.comps).OfType<T>().Where(c => !Dead(c)).ToArray();
     }
 

@@ -188,10 +188,10 @@ namespace UnityEngine
         public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
         public Vector2 size { get => new Vector2(width, height); set { width = value.x; height = value.y; } }
         public Vector2 min => new Vector2(xMin, yMin);
-        public float xMin { get => MathF.Min(x, x + width); set { float m = xMax; x = value; width = m - x; } }
-        public float yMin { get => MathF.Min(y, y + height); set { float m = yMax; y = value; height = m - y; } }
-        public float xMax { get => MathF.Max(x, x + width); set => width = value - x; }
-        public float yMax { get => MathF.Max(y, y + height); set => height = value - y; }
+        public float xMin => MathF.Min(x, x + width);
+        public float yMin => MathF.Min(y, y + height);
+        public float xMax => MathF.Max(x, x + width);
+        public float yMax => MathF.Max(y, y + height);
         public bool Equals(Rect o) => x == o.x && y == o.y && width == o.width && height == o.height;
         public override bool Equals(object o) => o is Rect r && Equals(r);
         public override int GetHashCode() => HashCode.Combine(x, y, width, height);

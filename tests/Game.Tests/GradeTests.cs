@@ -1,4 +1,6 @@
 // Issue 14: GameState's match data scored by GradePopupController.
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -48,7 +50,8 @@ public class GradeTests : GameTest
         Assert.Equal(stars, p.m_stars.Count(s => s.gameObject.activeSelf));
         Assert.Equal(stars > 0, p.m_tips[0].gameObject.activeSelf);
         Assert.Equal(stars == 0, p.m_tips[1].gameObject.activeSelf);
-        Assert.Equal(score, PlayerPrefs.GetFloat("Level_score_2"), 4);
+        var saved = File.ReadAllLines(Path.Combine(dataDir, "playerprefs.txt")).Single(l => l.Contains("\tLevel_score_2\t")).Split('\t')[2];
+        Assert.Equal(score, float.Parse(saved, CultureInfo.InvariantCulture), 4);
         Assert.Equal("SelectLevel/hard/2.png", p.m_targetImage.sprite.texture.name);
         Assert.Same(p.m_customTexture, p.m_customImage.texture);
         Assert.Equal("UI/Grade/beijingban.png", p.m_bg.sprite.name);

@@ -129,7 +129,7 @@ public class Lv1Tests : GameTest
         for (int i = 1; i <= 3; i++)
         {
             var b = Rect(i.ToString(), s.icons).gameObject.AddComponent<ToolIconButton>();
-            b.isLocked = true; b.lockIcon = Go("Lock", b.transform);
+            b.lockIcon = Go("Lock", b.transform);
         }
         s.bar = Rect("ProgressBar", ui).gameObject.AddComponent<ProgressBar>();
         s.bar.bar = Rect("Bar", s.bar.transform); s.bar.bar.gameObject.AddComponent<Image>(); s.bar.lights = Rect("Lights", s.bar.transform);
@@ -290,7 +290,7 @@ public class Lv1Tests : GameTest
         var s = Dried();
         OpenStyles(s).OnClickClose(); Run(2.5f);
         Assert.Null(Find<Lv1PopupGameController>());
-        Assert.False(PlayerPrefs.HasKey("Hair_index"));
+        Assert.Equal(-1, PlayerPrefs.GetInt("Hair_index", -1));
         Assert.False(s.hair.gameObject.activeSelf);
         Assert.Equal(3, Ticks);
 
@@ -376,7 +376,7 @@ public class Lv1Tests : GameTest
     {
         var s = Enter();
         Messenger.DispatchEvent("event_unlock_content");
-        Assert.All(s.icons.GetComponentsInChildren<ToolIconButton>(true), b => { Assert.False(b.isLocked); Assert.False(b.lockIcon.activeSelf); });
+        Assert.All(s.icons.GetComponentsInChildren<ToolIconButton>(true), b => Assert.False(b.lockIcon.activeSelf));
         NoScriptErrors();
     }
 }

@@ -155,7 +155,7 @@ public class Lv4Tests : GameTest
             var icon = UI(n, s.stickerIcons);
             Btn(icon, () => v.OnZhijiajianToolIconClick(icon));
             var lockIcon = Go("Lock", icon);
-            var tib = icon.gameObject.AddComponent<ToolIconButton>(); tib.isLocked = true; tib.lockIcon = lockIcon;
+            var tib = icon.gameObject.AddComponent<ToolIconButton>(); tib.lockIcon = lockIcon;
         }
         s.stickerIcons.gameObject.SetActive(false);
         return s;
@@ -211,11 +211,7 @@ public class Lv4Tests : GameTest
     // Its style-1 paint mask (art the popup loads from StreamingAssets) lets paint through only over (450..550, 350..450).
     static void NailPopupPrefab()
     {
-        var art = System.IO.Path.Combine(AppContext.BaseDirectory, "StreamingAssets/Lv4/popup/style/1/paint.png");
-        var mask = new Texture2D(64, 64);
-        for (int y = 16; y < 48; y++) for (int x = 16; x < 48; x++) mask.SetPixel(x, y, Color.white);
-        System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(art));
-        System.IO.File.WriteAllBytes(art, mask.EncodeToPNG());
+        Art("Lv4/popup/style/1/paint.png", 64, Color.white, 16, 48);
         var root = Prefab("Lv4HandNailPopup");
         var p = root.AddComponent<Lv4HandNailPopupController>();
         PopupFrame(p, root.transform);
@@ -542,10 +538,10 @@ public class Lv4Tests : GameTest
         var icons = s.stickerIcons.GetComponentsInChildren<ToolIconButton>(true);
         s.ui.gameObject.SetActive(false);
         Messenger.DispatchEvent("event_unlock_content");
-        Assert.All(icons, i => Assert.True(i.isLocked));
+        Assert.All(icons, i => Assert.True(i.lockIcon.activeSelf));
         s.ui.gameObject.SetActive(true);
         Messenger.DispatchEvent("event_unlock_content");
-        Assert.All(icons, i => Assert.False(i.isLocked || i.lockIcon.activeSelf));
+        Assert.All(icons, i => Assert.False(i.lockIcon.activeSelf));
         NoScriptErrors();
     }
 }

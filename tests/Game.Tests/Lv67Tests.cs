@@ -286,7 +286,7 @@ public class Lv67Tests : GameTest
         RectTransform Icons(string name)
         {
             var b = Bar(name, ui.transform, "1", "2");
-            foreach (Transform icon in b) { var t = icon.gameObject.AddComponent<ToolIconButton>(); t.isLocked = true; t.lockIcon = Go("Lock", icon); }
+            foreach (Transform icon in b) { var t = icon.gameObject.AddComponent<ToolIconButton>(); t.lockIcon = Go("Lock", icon); }
             return b;
         }
         ui.m_Lv7TopIcons = Icons("TopIcons"); ui.m_Lv7BottomIcons = Icons("BottomIcons"); ui.m_Lv7DressIcons = Icons("DressIcons");
@@ -411,9 +411,9 @@ public class Lv67Tests : GameTest
         var bars = new[] { ui.m_Lv7TopIcons, ui.m_Lv7BottomIcons, ui.m_Lv7DressIcons, ui.m_Lv7shoeIcons, ui.m_Lv7headwearIcons };
         var opens = new System.Action<Transform>[] { ui.OnTopToolClick, ui.OnBottomToolClick, ui.OnDressToolClick, ui.OnShoesToolClick, ui.OnHeadwearToolClick };
         for (int i = 0; i < 5; i++) { opens[i](null); Run(1.5f); Assert.Same(ui.m_sideBar2ndContent, bars[i].parent); }
-        Assert.All(bars.SelectMany(b => b.GetComponentsInChildren<ToolIconButton>(true)), t => Assert.True(t.isLocked));
+        Assert.All(bars.SelectMany(b => b.GetComponentsInChildren<ToolIconButton>(true)), t => Assert.True(t.lockIcon.activeSelf));
         Messenger.DispatchEvent("event_unlock_content");
-        Assert.All(bars.SelectMany(b => b.GetComponentsInChildren<ToolIconButton>(true)), t => { Assert.False(t.isLocked); Assert.False(t.lockIcon.activeSelf); });
+        Assert.All(bars.SelectMany(b => b.GetComponentsInChildren<ToolIconButton>(true)), t => Assert.False(t.lockIcon.activeSelf));
         NoScriptErrors();
     }
 }

@@ -75,7 +75,7 @@ public class MapTests : GameTest
         mgr.m_pop_bg = imgs[0]; mgr.m_character1_1 = imgs[1]; mgr.m_character2_1 = imgs[2]; mgr.m_character3_1 = imgs[3];
         mgr.m_character1_2 = imgs[4]; mgr.m_character2_2 = imgs[5]; mgr.m_character3_2 = imgs[6];
         mgr.adsShadow = Go("AdsShadow", root.transform);
-        mgr.m_unlockParticle = Add<Particle2DSystem>("UnlockParticle", root.transform);
+        mgr.m_unlockParticle = Add<Particle2DSystem>("UnlockParticle", root.transform); mgr.m_unlockParticle.gameObject.SetActive(false);
 
         var view = m.view = mgr.viewController = Add<MapViewController>("View", root.transform);
         view.gameObject.AddComponent<SpriteLayerInputManager>().layers = 1; // the nodes' layer (Default)
@@ -105,7 +105,7 @@ public class MapTests : GameTest
         ui.m_moreGame = Rect("MoreGame", ui.transform).gameObject.AddComponent<MoreGameButton>();
         ui.m_selectView = Rect("Select", ui.transform); ui.m_selectView.gameObject.SetActive(false);
         m.items = new[] { "1", "2", "3" }.Select(n => Ui(n, ui.m_selectView).transform).ToArray();
-        foreach (var t in m.items) t.gameObject.AddComponent<UITouchLock>().lockIcon = Go("Lock", t).gameObject;
+        foreach (var t in m.items) t.gameObject.AddComponent<UITouchLock>();
         view.m_charaterLocks = m.items;
         wire?.Invoke(m);
         root.SetActive(true);
@@ -157,7 +157,7 @@ public class MapTests : GameTest
         Assert.False(m.mgr.adsShadow.activeSelf);
         Assert.Equal(lv3, m.X, 3);
         Run(0.6f);
-        Assert.True(m.mgr.m_unlockParticle.isPlaying);
+        Assert.True(m.mgr.m_unlockParticle.gameObject.activeSelf);
         Assert.Contains("Sound/tool_complete", AudioManager.Instance.played);
         Assert.False(GameDataManager.Instance.isHomeToMap);
         NoScriptErrors();
@@ -305,10 +305,10 @@ public class MapTests : GameTest
         store.OnClickGetAllLevel();
         Run(0.2f);
         for (int n = 2; n <= 7; n++) Assert.True(m.Open(n), "node " + n);
-        Assert.All(m.items, t => Assert.True(t.GetComponent<UITouchLock>().isLocked));
+        Assert.All(m.items, t => Assert.True(t.GetComponent<UITouchLock>().enabled));
         store.OnClickGetCharater();
         Run(0.2f);
-        Assert.All(m.items, t => Assert.False(t.GetComponent<UITouchLock>().isLocked));
+        Assert.All(m.items, t => Assert.False(t.GetComponent<UITouchLock>().enabled));
         NoScriptErrors();
     }
 }

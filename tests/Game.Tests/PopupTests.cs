@@ -340,7 +340,7 @@ public class PopupTests : GameTest
         var poured = popup.m_milkContainer.Find("2").GetComponent<SpriteRenderer>();
         Assert.True(poured.enabled); Assert.Equal(1f, poured.color.a, 2);
         Assert.False(popup.m_milkContainer.Find("1").GetComponent<SpriteRenderer>().enabled);
-        Assert.False(popup.m_bowlAnim.gameObject.activeSelf); Assert.True(popup.m_apperParticle.isPlaying);
+        Assert.False(popup.m_bowlAnim.gameObject.activeSelf); Assert.True(popup.m_apperParticle.gameObject.activeSelf);
         Assert.True(target.gameObject.activeSelf); Assert.Equal(Vector3.zero, target.localPosition);
         Assert.True(tool.GetComponent<CollisionTriggerTool>().enabled); Assert.True(tool.GetComponent<UGUIDrag>().enabled);
         NoScriptErrors();

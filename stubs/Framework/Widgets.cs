@@ -1,4 +1,5 @@
 // Stands in for the studio framework's widgets: SpriteMask, Particle2DSystem, Particle2DUGUI, SpriteLayerInputManager, UITouchLock, UITouchScale, ToolIconButton, MoreGameButton, JumpingNumberTextController.
+using System;
 using System.Collections;
 using DG.Tweening;
 using UnityEngine;
@@ -17,23 +18,13 @@ public class SpriteMask : MonoBehaviour
     }
 }
 
-// A burst that shows its object for a second (no particles are drawn here).
+// A burst: Play shows its object and plays the particle systems under it (no particles are drawn here).
 public class Particle2DSystem : MonoBehaviour
 {
-    public bool isPlaying { get; private set; }
-    float m_left;
-
     public void Play()
     {
         gameObject.SetActive(true);
-        isPlaying = true;
-        m_left = 1f;
         foreach (var ps in GetComponentsInChildren<ParticleSystem>()) ps.Play();
-    }
-
-    void Update()
-    {
-        if (isPlaying && (m_left -= Time.deltaTime) <= 0) isPlaying = false;
     }
 }
 
@@ -66,28 +57,29 @@ public class SpriteLayerInputManager : MonoBehaviour
     }
 }
 
-// A lock over a UI item; Unlock hides the lock.
+// A lock over a UI item, locking while enabled; Unlock lifts it.
 public class UITouchLock : MonoBehaviour
 {
-    public bool isLocked = true;
-    public GameObject lockIcon;
-
-    public void Unlock() { isLocked = false; if (lockIcon) lockIcon.SetActive(false); }
+    public void Unlock() => enabled = false;
 }
 
-// Shrinks its object while pressed and springs back on release.
+// Shrinks its object while pressed and springs back on release. A press on it (when nothing above it takes the press)
+// while it is enabled raises onTouchDown with it.
 public class UITouchScale : MonoBehaviour
 {
+    [Serializable] public class TouchEvent : UnityEvent<UITouchScale> { }
+    public TouchEvent onTouchDown = new TouchEvent();
     Vector3 m_base;
     bool m_down;
 
     void Update()
     {
-        if (!m_down && Input.GetMouseButtonDown(0) && RectTransformUtility.RectangleContainsScreenPoint(transform as RectTransform, Input.mousePosition, null))
+        if (!m_down && Input.GetMouseButtonDown(0) && UIHit.Pressed(transform, Input.mousePosition))
         {
             m_down = true;
             m_base = transform.localScale;
             transform.DOScale(m_base * 0.9f, 0.1f);
+            onTouchDown.Invoke(this);
         }
         else if (m_down && !Input.GetMouseButton(0)) Release();
     }
@@ -99,12 +91,10 @@ public class UITouchScale : MonoBehaviour
 // A sidebar tool icon that may be locked (lockIcon shown); Unlock(anim) removes the lock, popping it when anim.
 public class ToolIconButton : MonoBehaviour
 {
-    public bool isLocked;
     public GameObject lockIcon;
 
     public void Unlock(bool anim)
     {
-        isLocked = false;
         if (!lockIcon) return;
         if (!anim) { lockIcon.SetActive(false); return; }
         lockIcon.transform.DOScale(0f, 0.3f).OnComplete(() => lockIcon.SetActive(false));

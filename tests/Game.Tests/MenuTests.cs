@@ -318,7 +318,7 @@ public class MenuTests : GameTest
         p.OnClickDown();
         Run(0.2f);
         var album = Assert.Single(Directory.GetDirectories(Application.persistentDataPath)); // the album the game saved into
-        Assert.Single(Directory.GetFiles(album));
+        Assert.EndsWith(".jpg", Assert.Single(Directory.GetFiles(album)));
         Assert.Equal(new[] { "Photo saved in album." }, PluginManager.Instance.internalSDk.alerts);
         Run(2.5f);
         Assert.Null(Find<PhotoPopUp>());

@@ -22,6 +22,8 @@ public class BasePopUp : MonoBehaviour
     int m_loadTotal;
     public Dictionary<string, Sprite> loadedSprite = new Dictionary<string, Sprite>();
     public Dictionary<string, Texture2D> loadedTexture2D = new Dictionary<string, Texture2D>();
+    // Assets loaded from Resources: OnDestroy unloads them, as DestroyImmediate refuses assets.
+    private List<Object> m_resourcesAssets = new List<Object>();
 
     public Graphic mask;
     public RectTransform container;
@@ -175,6 +177,7 @@ public class BasePopUp : MonoBehaviour
                     var request = Resources.LoadAsync<Texture2D>(asset.path);
                     yield return request;
                     loadedTexture2D[asset.path] = request.asset as Texture2D;
+                    m_resourcesAssets.Add(request.asset);
                 }
             }
             else if (at == BasePageManager.AssetType.Sprite)
@@ -184,6 +187,7 @@ public class BasePopUp : MonoBehaviour
                     var request = Resources.LoadAsync<Sprite>(asset.path);
                     yield return request;
                     loadedSprite[asset.path] = request.asset as Sprite;
+                    m_resourcesAssets.Add(request.asset);
                 }
             }
             else if (at == BasePageManager.AssetType.Sprites)
@@ -197,7 +201,9 @@ public class BasePopUp : MonoBehaviour
                         // example, "ui/icons" holding "star" gives "ui/icons/star".
                         loadedSprite[asset.path + "/" + sps[i].name] = sps[i];
                     }
-                    loadedTexture2D[asset.path] = sps[0].texture;
+                    loadedTexture2D[asset.path] = sps.Length > 0 ? sps[0].texture : null;
+                    m_resourcesAssets.AddRange(sps);
+                    m_resourcesAssets.Add(loadedTexture2D[asset.path]);
                 }
             }
             // Counted here, after any load finishes, so completion waits for the slowest asset.
@@ -375,10 +381,8 @@ public class BasePopUp : MonoBehaviour
             {
                 if (sr.sprite && !sr.sprite.packed && sr.sprite.texture)
                 {
-                    // Unlike the SpriteRenderer variant, this passes allowDestroyingAssets as
-                    // true.
-                    DestroyImmediate(sr.sprite.texture, true);
-                    DestroyImmediate(sr.sprite, true);
+                    DestroyImmediate(sr.sprite.texture, false);
+                    DestroyImmediate(sr.sprite, false);
                 }
                 else
                     sr.sprite = null;
@@ -533,7 +537,7 @@ public class BasePopUp : MonoBehaviour
     {
         foreach (var item in loadedSprite.Values)
         {
-            if (item != null)
+            if (item != null && !m_resourcesAssets.Contains(item))
             {
                 // Only sprites covering their entire texture are destroyed here. Sub-sprites
                 // sliced from a shared sheet are skipped; their texture is released through
@@ -547,9 +551,16 @@ public class BasePopUp : MonoBehaviour
 
         foreach (var item in loadedTexture2D.Values)
         {
-            if (item != null)
+            if (item != null && !m_resourcesAssets.Contains(item))
             {
                 DestroyImmediate(item);
+            }
+        }
+        foreach (var item in m_resourcesAssets)
+        {
+            if (item != null)
+            {
+                Resources.UnloadAsset(item);
             }
         }
 

@@ -28,6 +28,8 @@ public class BasePopUp2 : MonoBehaviour
 
     public Dictionary<string, Sprite> loadedSprite = new Dictionary<string, Sprite>();
     public Dictionary<string, Texture2D> loadedTexture2D = new Dictionary<string, Texture2D>();
+    // Assets loaded from Resources: OnDestroy unloads them, as DestroyImmediate refuses assets.
+    private List<UnityEngine.Object> m_resourcesAssets = new List<UnityEngine.Object>();
     public Graphic mask;
     public RectTransform container;
     public Graphic[] animDisables;
@@ -164,9 +166,10 @@ public class BasePopUp2 : MonoBehaviour
                             {
                                 loadedSprite[asset.path + "/" + sprites[i].name] = sprites[i];
                             }
-                            // Assumes LoadAll returned at least one sprite; an empty result throws
-                            // here and m_loadIndex is never incremented, so the popup never shows.
-                            loadedTexture2D[asset.path] = sprites[0].texture;
+                            // An empty or wrong folder marks the sheet loaded with no texture.
+                            loadedTexture2D[asset.path] = sprites.Length > 0 ? sprites[0].texture : null;
+                            m_resourcesAssets.AddRange(sprites);
+                            m_resourcesAssets.Add(loadedTexture2D[asset.path]);
                         }
                     }
                 }
@@ -179,6 +182,7 @@ public class BasePopUp2 : MonoBehaviour
                     if (rr.isDone)
                     {
                         loadedSprite[asset.path] = rr.asset as Sprite;
+                        m_resourcesAssets.Add(rr.asset);
                     }
                 }
             }
@@ -191,6 +195,7 @@ public class BasePopUp2 : MonoBehaviour
                 if (rr2.isDone)
                 {
                     loadedTexture2D[asset.path] = rr2.asset as Texture2D;
+                    m_resourcesAssets.Add(rr2.asset);
                 }
             }
 
@@ -557,15 +562,20 @@ public class BasePopUp2 : MonoBehaviour
         {
             // Only sprites covering their whole texture are destroyed. Sub-sprites from a sheet
             // are left because they share the sheet's texture.
-            if (item != null)
+            if (item != null && !m_resourcesAssets.Contains(item))
                 if (item.textureRect.width == item.texture.width && item.textureRect.height == item.texture.height)
                     DestroyImmediate(item, false);
         }
         // Textures are destroyed after the sprites that used them.
         foreach (var item in loadedTexture2D.Values)
         {
-            if (item != null)
+            if (item != null && !m_resourcesAssets.Contains(item))
                 DestroyImmediate(item, false);
+        }
+        foreach (var item in m_resourcesAssets)
+        {
+            if (item != null)
+                Resources.UnloadAsset(item);
         }
         loadedSprite.Clear();
         loadedTexture2D.Clear();

@@ -25,6 +25,8 @@ public class BasePopUp3 : MonoBehaviour
 
     //加载完成的Texture
     public Dictionary<string, Texture2D> loadedTexture2D = new Dictionary<string, Texture2D>();
+    // Assets loaded from Resources: OnDestroy unloads them, as DestroyImmediate refuses assets.
+    private List<Object> m_resourcesAssets = new List<Object>();
 
     public Graphic mask;
     public RectTransform container;
@@ -155,6 +157,7 @@ public class BasePopUp3 : MonoBehaviour
                         var req = Resources.LoadAsync<Texture2D>(asset.path);
                         yield return req;
                         loadedTexture2D[asset.path] = req.asset as Texture2D;
+                        m_resourcesAssets.Add(req.asset);
                     }
                     break;
                 case BasePageManager.AssetType.Sprites:
@@ -163,6 +166,7 @@ public class BasePopUp3 : MonoBehaviour
                         var req = Resources.LoadAsync<Sprite>(asset.path);
                         yield return req;
                         loadedSprite[asset.path] = req.asset as Sprite;
+                        m_resourcesAssets.Add(req.asset);
                     }
                     break;
                 // The folder path is stored in loadedTexture2D only to mark the folder as loaded.
@@ -174,9 +178,11 @@ public class BasePopUp3 : MonoBehaviour
                         var sprites = Resources.LoadAll<Sprite>(asset.path);
                         for (var i = 0; i < sprites.Length; i++)
                             loadedSprite[string.Concat(asset.path, "/", sprites[i].name)] = sprites[i];
-                        // The texture is taken from the first sprite, so the folder is expected to
-                        // contain at least one sprite.
-                        loadedTexture2D[asset.path] = sprites[0].texture;
+                        // The texture is taken from the first sprite; an empty or wrong folder
+                        // gives none.
+                        loadedTexture2D[asset.path] = sprites.Length > 0 ? sprites[0].texture : null;
+                        m_resourcesAssets.AddRange(sprites);
+                        m_resourcesAssets.Add(loadedTexture2D[asset.path]);
                     }
                     break;
             }
@@ -337,8 +343,8 @@ public class BasePopUp3 : MonoBehaviour
             {
                 if (sr.sprite && !sr.sprite.packed && sr.sprite.texture)
                 {
-                    DestroyImmediate(sr.sprite.texture, true);
-                    DestroyImmediate(sr.sprite, true);
+                    DestroyImmediate(sr.sprite.texture, false);
+                    DestroyImmediate(sr.sprite, false);
                 }
                 else
                     sr.sprite = null;
@@ -379,7 +385,8 @@ public class BasePopUp3 : MonoBehaviour
             {
                 var tex = www.textureNonReadable;
                 tex.wrapMode = TextureWrapMode.Clamp;
-                sr.texture = tex;
+                if (sr)
+                    sr.texture = tex;
                 tex.name = url;
                 if(callBack != null)
                     callBack(tex);
@@ -444,7 +451,7 @@ public class BasePopUp3 : MonoBehaviour
 
         if (animType == AnimType.TopToCenter)
         {
-            yield return container.DOAnchorPosY(1200, 0.6f).SetEase(Ease.InBack).WaitForCompletion();
+            yield return container.DOAnchorPosY(-1200, 0.6f).SetEase(Ease.InBack).WaitForCompletion();
         }
         else if (animType == AnimType.Scale)
         {
@@ -475,7 +482,7 @@ public class BasePopUp3 : MonoBehaviour
         // texture.
         foreach (var a in loadedSprite.Values)
         {
-            if (a != null)
+            if (a != null && !m_resourcesAssets.Contains(a))
             {
                 var rect = a.textureRect;
                 // Only sprites covering their whole texture are destroyed here. Sprites that are
@@ -489,9 +496,16 @@ public class BasePopUp3 : MonoBehaviour
         }
         foreach (var a in loadedTexture2D.Values)
         {
-            if (a != null)
+            if (a != null && !m_resourcesAssets.Contains(a))
             {
                 DestroyImmediate(a);
+            }
+        }
+        foreach (var a in m_resourcesAssets)
+        {
+            if (a != null)
+            {
+                Resources.UnloadAsset(a);
             }
         }
         loadedSprite.Clear();

@@ -82,8 +82,8 @@ public class BasePopupGame : BasePopUp
     public virtual void OnClickClose()
     {
         // Ignores clicks on an inactive popup, since StartCoroutine cannot run on an inactive
-        // object.
-        if (!gameObject.activeSelf)
+        // object, and clicks once Complete has begun closing it.
+        if (!gameObject.activeSelf || m_closed)
         {
             return;
         }
@@ -243,6 +243,8 @@ public class BasePopupGame : BasePopUp
         string url = StringKit.CombineString(urlPre, iconId.ToString(), ".png");
         StartCoroutine(LoadSpriteAndReplace(url, sr, (Texture2D obj) => {
             sr.enabled = true;
+            if (callBack != null)
+                callBack(iconId);
         }));
     }
 

@@ -91,7 +91,7 @@ public class Lv7PhotoPopup2 : BasePopUp
 
 		// Puts back the position recorded in Start and the full scale, undoing the off-screen and
 		// zero-scale setup.
-		container.localPosition = m_ContainerPos2;
+		container.position = m_ContainerPos2;
 		container.localScale = Vector3.one;
 		OnShow();
 	}

@@ -37,7 +37,7 @@ public class PhotoPopUp : BasePopUp {
 		// Container stays hidden until the capture finishes, so it does not appear in the
 		// screenshot.
 		container.gameObject.SetActive(false);
-		// World position saved here is later written back as localPosition in PreLoadComplete.
+		// World position saved here is written back as position in PreLoadComplete.
 		m_ContainerPos2 = container.position;
 		mask.color = new Color(0,0,0,0);
 		if(animType == AnimType.TopToCenter){
@@ -64,7 +64,7 @@ public class PhotoPopUp : BasePopUp {
 		OnStart();
 
         yield return new WaitForSeconds(0f);
-		container.localPosition = m_ContainerPos2;
+		container.position = m_ContainerPos2;
 		container.localScale = Vector3.one;
 		OnShow();
 	}

@@ -25,7 +25,11 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, true, null, null);
         public static void Destroy(Object obj, float t = 0) { if (!Dead(obj)) Engine.destroyQueue.Add((obj, Time.time + t)); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) => Engine.DestroyNow(obj, true);
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false)
+        {
+            if (!allowDestroyingAssets && Resources.Holds(obj)) { Debug.LogError("Destroying assets is not permitted to avoid data loss."); return; }
+            Engine.DestroyNow(obj, true);
+        }
         public static void DontDestroyOnLoad(Object target)
         {
             var g = target as GameObject ?? (target as Component)?.gameObject;

@@ -109,6 +109,9 @@ namespace UnityEngine
             assets[path] = asset;
         }
         internal static void Clear() => assets.Clear();
+        internal static bool Holds(Object o) => o is not null && assets.Values.Any(a => ReferenceEquals(a, o) || a is Sprite s && ReferenceEquals(s.texture, o));
+        // Assets here are the host's objects in memory: unloading frees nothing, and the next Load gives the same asset.
+        public static void UnloadAsset(Object assetToUnload) { }
         static Object Match(Object a, Type type) =>
             type.IsInstanceOfType(a) ? a : a is GameObject g && typeof(Component).IsAssignableFrom(type) ? g.GetComponent(type) : null;
         static bool IsArt(Type t) => t == typeof(Sprite) || t == typeof(Texture2D) || t == typeof(Texture);
@@ -139,7 +142,7 @@ namespace UnityEngine
         {
             var found = assets.Where(kv => !kv.Key.StartsWith("\0", StringComparison.Ordinal) && (kv.Key.Equals(path, StringComparison.OrdinalIgnoreCase) || kv.Key.StartsWith(path.TrimEnd('/') + "/", StringComparison.OrdinalIgnoreCase)))
                 .Select(kv => Match(kv.Value, typeof(T)) as T).Where(x => x != null).ToArray();
-            return found.Length == 0 && IsArt(typeof(T)) ? new[] { (T)Placeholder(path, typeof(T)) } : found;
+            return found;
         }
         public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
         public static ResourceRequest LoadAsync(string path, Type type)

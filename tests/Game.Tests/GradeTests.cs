@@ -15,6 +15,7 @@ public class GradeTests : GameTest
         {
             p.m_bg = MenuTests.Img("bg", p.container);
             p.m_targetImage = MenuTests.Img("target", p.container);
+            p.m_targetImage.sprite = Resources.Load<Sprite>("UI/Grade/target"); // an imported sprite, shared with other users
             p.m_customImage = Rect("custom", p.container).gameObject.AddComponent<RawImage>();
             p.m_customTexture = new Texture2D(8, 8);
             p.m_stars = Enumerable.Range(0, 3).Select(i => { var s = Rect("star" + i, p.container); s.gameObject.SetActive(false); return (Transform)s; }).ToArray();
@@ -52,6 +53,8 @@ public class GradeTests : GameTest
         var saved = File.ReadAllLines(Path.Combine(dataDir, "playerprefs.txt")).Single(l => l.Contains("\tLevel_score_2\t")).Split('\t')[2];
         Assert.Equal(score, float.Parse(saved, CultureInfo.InvariantCulture), 4);
         Assert.Equal("SelectLevel/hard/2.png", p.m_targetImage.sprite.texture.name);
+        var imported = Resources.Load<Sprite>("UI/Grade/target");
+        Assert.True(imported && imported.texture); // replaced, not destroyed
         Assert.Same(p.m_customTexture, p.m_customImage.texture);
         Assert.Equal("UI/Grade/beijingban.png", p.m_bg.sprite.name);
         NoScriptErrors();

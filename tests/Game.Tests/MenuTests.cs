@@ -297,6 +297,7 @@ public class MenuTests : GameTest
     static PhotoPopUp OpenPhoto()
     {
         Common();
+        Canvas().position = new Vector3(3, 2, 0); // a canvas away from the world origin
         PhotoPrefab("PhotoPopUp");
         var p = BasePopUp.Show<PhotoPopUp>("PhotoPopUp");
         Engine.Step();
@@ -310,6 +311,7 @@ public class MenuTests : GameTest
     {
         var p = OpenPhoto();
         Assert.True(p.container.gameObject.activeSelf && p.pic.gameObject.activeSelf);
+        Assert.Equal(Vector3.zero, p.container.localPosition); // back where the prefab put it
         Assert.Equal(Vector3.one, p.transform.localScale);
         Assert.Equal(Screen.width, p.pic.texture.width);
         Assert.Equal(Screen.height, p.pic.texture.height);

@@ -244,6 +244,7 @@ public class PopupTests : GameTest
     public void Lv7PhotoPopupCapturesTheScreenShowsItAndSavingItClosesThePopup()
     {
         var canvas = GameObject.FindWithTag("Canvas").AddComponent<Canvas>();
+        canvas.transform.position = new Vector3(3, 2, 0); // a canvas away from the world origin
         var logo = Go("Logo");
         PopUp<Lv7PhotoPopup2>("Lv7PhotoPopup2", p =>
         {
@@ -261,6 +262,7 @@ public class PopupTests : GameTest
         Assert.Equal(1, GameObject.FindObjectsOfType<Transform>().Count(t => t.name.StartsWith("Logo")));
         Assert.Equal(Vector3.one, popup.transform.localScale);
         Assert.True(popup.container.gameObject.activeSelf); Assert.True(popup.pic.gameObject.activeSelf);
+        Assert.Equal(Vector3.zero, popup.container.localPosition); // back where the prefab put it
         Assert.Equal(Screen.width, popup.pic.texture.width);
         Assert.Equal((float)Screen.width / Screen.height, popup.pic.GetComponent<AspectRatioFitter>().aspectRatio);
         var local = File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "screenshot.png"));
@@ -355,14 +357,15 @@ public class PopupTests : GameTest
         {
             var p = g.AddComponent<BasePopUp2>();
             p.mask = Img("Mask", g.transform); p.container = Rect("Container", g.transform); p.animDisables = new Graphic[] { p.mask };
-            p.preLoadTextures = new[] { Res("UI/p2.png"), new BasePageManager.Asset { path = "UI/p2tex.png", type = BasePageManager.AssetType.Texture2D } };
+            p.preLoadTextures = new[] { Res("UI/p2.png"), new BasePageManager.Asset { path = "UI/p2tex.png", folder = BasePageManager.AssetPath.StreamingAssets, type = BasePageManager.AssetType.Texture2D } };
         });
         Prefab("Popup3", g =>
         {
             var p = g.AddComponent<BasePopUp3>(); p.animType = BasePopUp3.AnimType.TopToCenter;
             p.mask = Img("Mask", g.transform); p.container = Rect("Container", g.transform); p.animDisables = new Graphic[] { p.mask };
             p.preLoadTextures = new[] { new BasePageManager.Asset { path = "UI/p3.png", folder = BasePageManager.AssetPath.Resources, type = BasePageManager.AssetType.Sprites },
-                new BasePageManager.Asset { path = "UI/p3icons", folder = BasePageManager.AssetPath.Resources, type = BasePageManager.AssetType.FolderSprites } };
+                new BasePageManager.Asset { path = "UI/p3icons", folder = BasePageManager.AssetPath.Resources, type = BasePageManager.AssetType.FolderSprites },
+                new BasePageManager.Asset { path = "UI/p3none", folder = BasePageManager.AssetPath.Resources, type = BasePageManager.AssetType.FolderSprites } }; // an empty folder
         });
         var icons = new[] { "star", "heart" }.Select(n => { var i = Sprite.Create(new Texture2D(4, 4), new UnityEngine.Rect(0, 0, 4, 4), Vector2.zero); i.name = n; Resources.Register("UI/p3icons/" + n, i); return i; }).ToArray();
         string events = "";

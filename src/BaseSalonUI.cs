@@ -9,6 +9,7 @@ using UnityEngine.UI;
 public class BaseSalonUI : BaseView
 {
     private List<Vector3> m_toolPositions;                         // 工具原始座標
+    private List<Vector3> m_benchPositions;                        // 工具欄工具原始座標
 
     public Transform m_menuList;                                   // 作品列表
     public Transform m_toolSideBar;                                // 側邊欄
@@ -269,7 +270,7 @@ public class BaseSalonUI : BaseView
 
         m_sideBar2nd.DOKill();
         yield return m_sideBar2nd.GetComponent<RectTransform>().DOAnchorPosX( -200, 0.4f ).WaitForCompletion();
-        m_sideBar2nd.gameObject.SetActive( true );
+        m_sideBar2nd.gameObject.SetActive( false );
 
         if ( showSidebar )
         {
@@ -340,7 +341,7 @@ public class BaseSalonUI : BaseView
         for ( int i = 0; i < m_toolBench.GetChildCount(); i++ )
         {
             Transform trans = m_toolBench.GetChild( i );
-            Vector3 targetPos = m_toolPositions[i];
+            Vector3 targetPos = m_benchPositions[i];
             float delay = i * 0.1f;
             if ( trans.gameObject.activeSelf )
             {
@@ -373,13 +374,11 @@ public class BaseSalonUI : BaseView
             return;
         }
 
-        // Replaces the list filled by InitToolSideBar; OnInit calls this second, so these bench
-        // positions are the ones kept.
-        m_toolPositions = new List<Vector3>();
+        m_benchPositions = new List<Vector3>();
         for ( int i = 0; i < m_toolBench.GetChildCount(); i++ )
         {
             Transform trans = m_toolBench.GetChild( i );
-            m_toolPositions.Add( trans.localPosition );
+            m_benchPositions.Add( trans.localPosition );
             if ( trans.gameObject.activeSelf )
             {
                 // Active children start at y = -280, below the bench, and ShowToolBench raises
@@ -458,6 +457,8 @@ public class BaseSalonUI : BaseView
         yield return new WaitForSeconds( 0.15f );
 
         m_toolBench2nd.DOKill();
+        yield return m_toolBench2nd.GetComponent<RectTransform>().DOAnchorPosY( -280, 0.4f ).WaitForCompletion();
+        m_toolBench2nd.gameObject.SetActive( false );
     }
 
     // 初始化第二層工具欄

@@ -126,12 +126,6 @@ public class BaseSalonView : BaseView
         captureCam.targetTexture = null;
 
         GameObject.Destroy(captureCamObj);
-        if (rt)
-        {
-            // rt is handed back to the temporary pool here, yet the lines below still read from it
-            // and pass it on, so any reordering of these steps changes what the readback sees.
-            RenderTexture.ReleaseTemporary(rt);
-        }
 
         //恢复原节点信息
         saveImageContainer.SetParent(oldParent);
@@ -148,9 +142,15 @@ public class BaseSalonView : BaseView
         // and the previous active texture put back after it.
         texture.ReadPixels(new Rect(savePos.x, savePos.y, saveImageSize.x, saveImageSize.y), 0, 0);
         texture.Apply();
+        Destroy(texture);
         RenderTexture.active = currentRT;
         Messenger.DispatchEvent("event_capture_end"); ;
         //保存png到相册
         PerformKit.SaveRenderTextureToPNG(rt, imageName, posRect, saveImageSize);
+        // rt goes back to the temporary pool only once it has been read and saved.
+        if (rt)
+        {
+            RenderTexture.ReleaseTemporary(rt);
+        }
     }
 }

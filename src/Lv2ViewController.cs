@@ -187,7 +187,8 @@ public class Lv2ViewController : BaseSpaView
 		seq.Append(hoveredClosedEye.SpriteFadeOut(1f));
 		// Runs in parallel with the fade-out, so the open-eye sprite cross-fades in over the same
 		// second.
-		seq.Insert(0f, hoveredClosedEyeOpenEye.SpriteFadeIn(1f));
+		if (null != hoveredClosedEyeOpenEye)
+			seq.Insert(0f, hoveredClosedEyeOpenEye.SpriteFadeIn(1f));
 		yield return new WaitForSeconds(1f);
 
 

@@ -74,6 +74,7 @@ public class ToolBench : MonoBehaviour
             return;
         }
 
+        new GameObject(tickName).transform.SetParent(tf, false);
         m_finishCount++;
     }
     

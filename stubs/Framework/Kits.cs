@@ -32,7 +32,7 @@ public static class TransformKit
     static Tween Fade(Transform t, float to, float duration)
     {
         var s = DOTween.Sequence();
-        if (t != null) foreach (var sr in t.GetComponentsInChildren<SpriteRenderer>(true)) s.Join(sr.DOFade(to, duration));
+        foreach (var sr in t.GetComponentsInChildren<SpriteRenderer>(true)) s.Join(sr.DOFade(to, duration));
         return s;
     }
 }

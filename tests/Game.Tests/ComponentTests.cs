@@ -304,10 +304,10 @@ public class ComponentTests : GameTest
         Assert.Contains("Sound/sidebar", AudioManager.Instance.played); Assert.Contains("Sound/swish3", AudioManager.Instance.played);
 
         Go("FinishTick", tb.m_toolTransforms[2]);
-        tb.ShowToolFinishTick(tb.m_toolTransforms[0]); tb.ShowToolFinishTick(tb.m_toolTransforms[2]);
+        tb.ShowToolFinishTick(tb.m_toolTransforms[0]); tb.ShowToolFinishTick(tb.m_toolTransforms[2]); tb.ShowToolFinishTick(tb.m_toolTransforms[0]);
         Assert.Equal(1, tb.m_finishCount);
         tb.Reset(); Engine.Step();
-        Assert.Equal(0, tb.m_finishCount); Assert.Null(tb.m_toolTransforms[2].Find("FinishTick"));
+        Assert.Equal(0, tb.m_finishCount); Assert.Null(tb.m_toolTransforms[2].Find("FinishTick")); Assert.Null(tb.m_toolTransforms[0].Find("FinishTick"));
 
         tb.Hide(); Run(0.5f);
         Assert.Equal(-90f, bench.anchoredPosition.x, 2); Assert.False(bench.gameObject.activeSelf);

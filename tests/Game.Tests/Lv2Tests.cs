@@ -244,6 +244,7 @@ public class Lv2Tests : GameTest
         GameDataManager.Instance.modelIndex = 3;
         Prefab("SceneLocked", g => { g.SetActive(false); g.AddComponent<ScenLockedController>(); });
         var s = Build(unlocked: false);
+        Rect("BenchTool", s.ui.m_toolBench = Rect("Bench", Canvas())).localPosition = new Vector3(300, -50, 0);   // a bench keeps its own places
         var paths = s.man.preLoadTextures.Select(a => a.path).ToArray();
         foreach (var f in new[] { "model", "eyebroworiginal", "eye", "closedeye_2", "closedeye_1" })
             Assert.Contains("Model/half/3/" + f + ".png", paths);
@@ -335,6 +336,19 @@ public class Lv2Tests : GameTest
         Assert.Equal(1, TickController.Instance.GetCount());
         Assert.True(Ticked(s.ance2));
         Assert.True(s.nose.GetComponent<UGUIDrag>().enabled);
+        NoScriptErrors();
+    }
+
+    [Fact]
+    public void AnAcneSpotWithoutAFinishSpriteStillCountsAndTheCreamToolComes()
+    {
+        var s = Build();
+        Run(2.5f);
+        s.ui.ActiveTools(true, 3);
+        UnityEngine.Object.DestroyImmediate(s.spots[1].Find("finish").gameObject);
+        Press(P(s.ance)); Move(P(s.spots[0]) - new Vector2(40, 0), P(s.spots[2]) + new Vector2(40, 0));
+        Run(1.5f); Release(); Run(0.5f);
+        Assert.True(s.ance2.gameObject.activeSelf);
         NoScriptErrors();
     }
 

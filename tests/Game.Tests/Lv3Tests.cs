@@ -298,12 +298,12 @@ public class Lv3Tests : GameTest
             p.m_necklace1 = types[0]; p.m_necklace2 = types[1]; p.m_necklace3 = types[2]; p.m_necklace4 = types[3];
             p.m_sideBar = Rect("Bench", c); p.m_sideBar2nd = Rect("Bar2nd", c); p.m_sideBar2ndContent = Rect("Content", p.m_sideBar2nd);
             p.m_zhubaoshiIcons = Bar("Gems", c, "2"); p.m_fubaoshiIcons = Bar("SideGems", c, "1");
-            p.m_shengziIcons1 = Bar("Ropes1", c, "3"); p.m_shengziIcons2 = Rect("Ropes2", c); p.m_shengziIcons3 = Rect("Ropes3", c); p.m_shengziIcons4 = Rect("Ropes4", c);
+            p.m_shengziIcons1 = Rect("Ropes1", c); p.m_shengziIcons2 = Bar("Ropes2", c, "3"); p.m_shengziIcons3 = Rect("Ropes3", c); p.m_shengziIcons4 = Rect("Ropes4", c);
             p.m_closeBtn = Rect("Close", c);
             p.m_tool3 = Tool("Gem", p.m_sideBar, 400, 100, false); p.m_tool4 = Tool("SideGem", p.m_sideBar, 500, 100, false); p.m_tool5 = Tool("Rope", p.m_sideBar, 600, 100, false);
             var cloth = Tool("Cloth", p.m_sideBar, 700, 100, true); var laser = Tool("Laser", p.m_sideBar, 850, 100, true);
-            Trigger(cloth, p.OnMabuToolStart, p.OnMabuToolHover, t => p.OnMabuToolEnd(), types[0].Find("dirty").GetComponent<BoxCollider2D>());
-            Trigger(laser, p.OnJiguangqiangToolStart, p.OnJiguangqiangToolHover, t => p.OnJiguangqiangToolEnd(), types[0].Find("fracture").GetComponent<BoxCollider2D>());
+            Trigger(cloth, p.OnMabuToolStart, p.OnMabuToolHover, t => p.OnMabuToolEnd(), types[1].Find("dirty").GetComponent<BoxCollider2D>());
+            Trigger(laser, p.OnJiguangqiangToolStart, p.OnJiguangqiangToolHover, t => p.OnJiguangqiangToolEnd(), types[1].Find("fracture").GetComponent<BoxCollider2D>());
             p.m_progressBar = Rect("Progress", c).gameObject.AddComponent<ProgressBar>();
             p.m_progressBar.bar = Rect("Fill", p.m_progressBar.transform); p.m_progressBar.bar.gameObject.AddComponent<Image>(); p.m_progressBar.lights = Rect("Lights", p.m_progressBar.transform);
         });
@@ -311,10 +311,10 @@ public class Lv3Tests : GameTest
         s.ui.OnNecklaceToolClick(tool); Run(2f);
         var pop = Find<Lv3PopupGameController>();
         Assert.True(pop.m_selectPop.gameObject.activeSelf);
-        pop.SelectType(1); Run(0.5f);
+        pop.SelectType(2); Run(0.5f);
         Assert.True(pop.m_designView.gameObject.activeSelf);
         Assert.Equal(Grey, Target(pop.m_tool3).color);
-        var neck = pop.m_necklace1;
+        var neck = pop.m_necklace2;
         SpriteRenderer dirty = neck.Find("dirty").GetComponent<SpriteRenderer>(), fracture = neck.Find("fracture").GetComponent<SpriteRenderer>();
         DragTo(pop.m_sideBar.Find("Cloth"), dirty.transform.position, 2f); Run(0.5f);
         Assert.True(dirty.color.a < 0.1f);
@@ -327,9 +327,11 @@ public class Lv3Tests : GameTest
         Assert.Same(pop.m_sideBar2ndContent, pop.m_zhubaoshiIcons.parent);
         pop.OnZhubaoshiIconsClick(pop.m_zhubaoshiIcons.GetChild(0));
         pop.OnFubaoshiIconsClick(pop.m_fubaoshiIcons.GetChild(0));
-        pop.OnShengziIconsClick(pop.m_shengziIcons1.GetChild(0)); Run(0.3f);
+        pop.OnBenchItemClick(5); Run(1f);
+        Assert.Same(pop.m_sideBar2ndContent, pop.m_shengziIcons2.parent);
+        pop.OnShengziIconsClick(pop.m_shengziIcons2.GetChild(0)); Run(0.3f);
         Assert.Equal("Lv3/popup/zhubaoshi/2.png", Tex(neck.Find("zhubaoshi").GetComponent<SpriteRenderer>()).name);
-        Assert.Equal("Lv3/popup/shengzi1/3.png", Tex(neck.Find("rope").GetComponent<SpriteRenderer>()).name);
+        Assert.Equal("Lv3/popup/shengzi2/3.png", Tex(neck.Find("rope").GetComponent<SpriteRenderer>()).name);
         var sides = neck.Find("fubaoshi").GetComponentsInChildren<SpriteRenderer>();
         Assert.Equal("Lv3/popup/fubaoshi/1.png", Tex(sides[0]).name); Assert.Same(sides[0].sprite, sides[1].sprite);
         pop.OnClickClose(); Run(2.5f);
@@ -366,6 +368,9 @@ public class Lv3Tests : GameTest
         var s = Lv3(); Run(2.5f);
         for (int i = 0; i < 4; i++) TickController.Instance.AddTo(s.tools[i]);
         var scale = s.view.m_scaleContainer.localScale;
+        Camera.main.backgroundColor = new Color(1, 0, 0, 1);
+        // A capture-end listener renders blue into a temporary texture of the capture's size.
+        Messenger.AddListener("event_capture_end", () => { var c = Go("Cam").AddComponent<Camera>(); c.backgroundColor = new Color(0, 0, 1, 1); c.targetTexture = RenderTexture.GetTemporary(768, 1024, 16, RenderTextureFormat.ARGB32); c.Render(); });
         s.ui.ActiveTools(true, 5);
         s.ui.OnEarringToolClick();
         PickAndClose(s, s.ui.m_Lv3EarringIcons, s.ui.OnEarringIconsClick);
@@ -378,7 +383,7 @@ public class Lv3Tests : GameTest
         Assert.Same(s.view.m_scaleContainer, s.view.m_dressupContainer.parent);
         Texture2D saved = null;
         s.view.StartCoroutine(PerformKit.LoadLocalImage("lv3_makeup", t => saved = t)); Run(0.2f);
-        Assert.Equal(200, saved.width); Assert.Equal(200, saved.height);
+        Assert.Equal(200, saved.width); Assert.Equal(200, saved.height); Assert.Equal(new Color(1, 0, 0, 1), saved.GetPixel(100, 100));
         NoScriptErrors();
     }
 

@@ -203,6 +203,8 @@ public class Lv67Tests : GameTest
         Assert.Equal("Lv6/shengzi2/5.png", Tex(st.Find("rope").GetComponent<SpriteRenderer>()).name);
         Assert.True(Ticked(s.tools[3]));
         Assert.Equal(3, TickController.Instance.GetCount());
+        s.ui.HideBench2nd(); Run(1f);
+        Assert.False(s.ui.m_toolBench2nd.gameObject.activeSelf); Assert.Equal(-280f, ((RectTransform)s.ui.m_toolBench2nd).anchoredPosition.y, 2);
         NoScriptErrors();
     }
 

@@ -98,7 +98,7 @@ public class BaseSpaView : BaseSalonView {
             return;
         }
 
-        m_spaUI.UpdateProgressBar(tool.toolProgress);
+        m_spaUI.UpdateProgressBar(Mathf.Min(tool.toolProgress / tool.addFoamCompleteRate, 1f));
         m_spaUI.ShowProgressBar();
 
         if(!m_foamToolStartDoneOnce)

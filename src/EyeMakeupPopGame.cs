@@ -221,6 +221,7 @@ public class EyeMakeupPopGame : BasePopupGame
     /// <param name="show"></param>
     void ScribbleToolShow(Transform tool, bool show = true)
     {
+        tool.DOKill();
         if (show)
         {
             tool.gameObject.SetActive(true);

@@ -382,6 +382,11 @@ public class Lv4PopupGame : BasePopupGame
 		}
 		// Stops Update adding progress even when the bar is not yet full.
 		m_baking = false;
+		if (!string.IsNullOrEmpty(m_bakingSoundId))
+		{
+			AudioManager.Instance.StopMusicByGUID(m_bakingSoundId);
+			m_bakingSoundId = null;
+		}
 		Debug.Log("####  m_progress.progress  ####" + m_progress.progress);
 		StartCoroutine(onButtonOffClickAnim(btn));
 	}

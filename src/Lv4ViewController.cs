@@ -543,7 +543,7 @@ public class Lv4ViewController : BaseNailView
     private void OnZhijiayouRefreshOne(Lv4HandNailPopupController ctrl,Transform zhijia,CollisionTriggerTool tool,bool showEffect = false)
     {
         //删除 没有使用过的提示箭头
-        GameObjectBindingTip tip = tool.currentCollider.GetComponent<GameObjectBindingTip>();
+        GameObjectBindingTip tip = zhijia.GetComponent<GameObjectBindingTip>();
 
         // Unity's bool conversion also treats destroyed objects as missing.
         if(tip && tip.m_tip)

@@ -13,6 +13,10 @@ public class BlockLayer : MonoBehaviour {
         blocks.Add(this);
     }
 
+    void OnDestroy() {
+        blocks.Remove(this);
+    }
+
     public static void Show(string name = "BlockLayer2") {
         var ld = Resources.Load<BlockLayer>(name);
         Instantiate(ld);

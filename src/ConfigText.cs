@@ -21,7 +21,7 @@ public class ConfigText {
 		m_dictionary = new Dictionary<string, string>();
 		// Loaded once on first use. Every line must have at least three CSV fields, with the key
 		// in the second and the text in the third; a duplicate key throws from Dictionary.Add.
-		TextAsset file = Resources.Load("StoryContentScripts/popup_text.csv",typeof(TextAsset)) as TextAsset;
+		TextAsset file = Resources.Load("StoryContentScripts/popup_text",typeof(TextAsset)) as TextAsset;
 		// Splits on '\n' only, so a trailing newline yields an empty last line, and any '\r' stays
 		// in the last field.
 		string[] lines = file.text.Split ("\n" [0]);

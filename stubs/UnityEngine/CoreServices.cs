@@ -101,7 +101,7 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
-        static readonly string[] exts = { ".txt", ".csv", ".json", ".bytes", "" };
+        static readonly string[] exts = { ".txt", ".csv", ".json", ".bytes" }; // a Resources path omits the file's extension
         // stand-in: registers an asset under its Resources path. A GameObject becomes a prefab: a template outside the scene whose scripts never wake.
         public static void Register(string path, Object asset)
         {

@@ -294,6 +294,8 @@ public class ComponentTests : GameTest
         var tb = bench.gameObject.AddComponent<ToolBench>();
         tb.m_toolTransforms = Enumerable.Range(0, 3).Select(i => { var t = Rect("Tool" + i, bench); t.anchoredPosition = new Vector2(10 * i, 0); return (Transform)t; }).ToArray();
         tb.Show();
+        BlockLayer.Show("BlockLayer"); Engine.Step();
+        UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectsOfType<BlockLayer>().First(b => b.name == "BlockLayer(Clone)").gameObject); // a later layer goes by other means
         Engine.Step();
         Assert.Equal(1, Blocks);
         Assert.Equal(-200f, ((RectTransform)tb.m_toolTransforms[0]).anchoredPosition.x, 2);

@@ -183,9 +183,9 @@ public class BaseLevelMapView : BaseView {
         sq.Play();
         
         yield return new WaitForSeconds(1);
-        StartCoroutine(LoadNextLv());
+        yield return StartCoroutine(LoadNextLv());
 
-        // The block is removed right after LoadNextLv starts rather than when it finishes.
+        // The block is removed only when LoadNextLv has finished the zoom and started the load.
         BlockLayer.Remove(0);
     }
 

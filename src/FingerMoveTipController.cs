@@ -72,7 +72,7 @@ public class FingerMoveTipController : MonoBehaviour
 
         this.gameObject.SetActive(true);
         // The sequence is built only once, so positions given after the first Show do not change
-        // it until Clear resets it.
+        // it until Clear or Hide resets it.
         if (null == m_fingerTipSeq)
         {
             m_fingerTipSeq = DOTween.Sequence();
@@ -166,10 +166,11 @@ public class FingerMoveTipController : MonoBehaviour
     {
         yield return new WaitForSeconds(delay);
         this.gameObject.SetActive(false);
-        // The sequence is killed but not set to null, so a later Show does not rebuild it.
+        // The sequence is killed and dropped, so a later Show builds it again.
         if (this.m_fingerTipSeq != null)
         {
             this.m_fingerTipSeq.Kill();
+            this.m_fingerTipSeq = null;
         }
         this.m_fingerTip.DOKill();
         this.m_fingerTip.gameObject.SetActive(false);

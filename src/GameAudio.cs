@@ -6,16 +6,16 @@ public class GameAudio {
     static GameAudio uniqueInstance;
 
     protected string[] sounds_random = new string[]{
-        "VO/random/Amazing",
-        "VO/random/Awesome",
-        "VO/random/Fabulous",
-        "VO/random/Fantastic",
-        "VO/random/Good choice",
-        "VO/random/Gorgeous",
-        "VO/random/I love it",
-        "VO/random/Perfect",
-        "VO/random/Try more",
-        "VO/random/Wow",
+        "VO/random/Amazing!",
+        "VO/random/Awesome!",
+        "VO/random/Fabulous!",
+        "VO/random/Fantastic!",
+        "VO/random/Good choice!",
+        "VO/random/Gorgeous!",
+        "VO/random/I love it!",
+        "VO/random/Perfect!",
+        "VO/random/Try more!",
+        "VO/random/Wow!",
     };
     int m_soundIndex = -1;
 

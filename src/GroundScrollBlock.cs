@@ -70,8 +70,8 @@ public class GroundScrollBlock : MonoBehaviour
         {
             if (Input.GetMouseButtonDown(0))
             {
-                // Each phase is forwarded only while the pointer is over this block, so a release
-                // over another block or empty space sends no touch-up to GroundScroll.
+                // Press and move are forwarded only while the pointer is over this block; the
+                // touch-up goes from the block that took the press, wherever the release falls.
                 if (IsInputHit())
                 {
                     OnTouchDown();
@@ -88,7 +88,7 @@ public class GroundScrollBlock : MonoBehaviour
 
             if (Input.GetMouseButtonUp(0))
             {
-                if (IsInputHit())
+                if (m_isDown)
                 {
                     OnTouchUp();
                 }
@@ -137,6 +137,7 @@ public class GroundScrollBlock : MonoBehaviour
 
     void OnTouchUp()
     {
+        m_isDown = false;
         if (m_touchUpAction != null)
             m_touchUpAction();
     }

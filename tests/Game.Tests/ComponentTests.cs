@@ -206,6 +206,8 @@ public class ComponentTests : GameTest
         Assert.True(tip.gameObject.activeSelf);
         Run(0.5f);
         Assert.False(tip.gameObject.activeSelf);
+        tip.Show(1); Run(1.4f);
+        Assert.True(finger.gameObject.activeSelf && finger.position.x > 4.5f); // hidden, then shown again
         NoScriptErrors();
     }
 
@@ -458,7 +460,9 @@ public class ComponentTests : GameTest
         Assert.Equal(0, Blocks); // a greyed node takes no tap
         Tap(cam.WorldToScreenPoint(view.m_levelNodes[1].position)); Run(0.2f);
         Assert.Equal(1, Blocks);
-        Run(4.2f);
+        Run(1.3f);
+        Assert.Equal(1, Blocks); // kept through the zoom
+        Run(2.9f);
         Assert.Equal("Lv2", ActiveScene);
         NoScriptErrors();
     }

@@ -200,7 +200,7 @@ public class MapTests : GameTest
         Assert.True(x1 - m.X > 0.4f, $"fling moved {x1} to {m.X}"); // drifting alone covers 0.2
         Run(10f);
         Assert.Equal(m.min, m.X, 3);
-        Drag(new Vector2(100, 600), new Vector2(1000, 600));
+        Drag(new Vector2(100, 600), new Vector2(1000, -20)); // released below the ground
         Run(1f);
         Assert.Equal(m.max, m.X, 3); // flung right, held at its upper bound
         NoScriptErrors();

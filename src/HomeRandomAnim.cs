@@ -34,6 +34,13 @@ public class HomeRandomAnim : MonoBehaviour
         // -1 loops the whole sequence forever, start delay included. A full cycle is about 4.5 to
         // 7.5 s.
         sequence.SetLoops(-1);
+        sequence.SetTarget(this);
         sequence.Play();
+    }
+
+    private void OnDestroy()
+    {
+        // The endless loop is killed with the sprite it flashes.
+        this.DOKill();
     }
 }

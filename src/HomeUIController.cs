@@ -154,6 +154,8 @@ public class HomeUIController : BaseView
         yield return logo2.transform.DOScale(Vector3.one, 2f).SetEase(Ease.OutBack).WaitForCompletion();
 
         EffectAnimKit.ScaleLoop(logo2, 2f);
+        // logo3's entry tween would run on to 3 s beside the loop, so the loop takes over from it.
+        logo3.DOKill();
         EffectAnimKit.ScaleLoop(logo3, 2f);
     }
 

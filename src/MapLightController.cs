@@ -22,7 +22,7 @@ public class MapLightController : MonoBehaviour
     {
         // The first light runs at once; later ones start every 3 seconds, each in a fresh
         // coroutine started by the previous one.
-        StartCoroutine(UpdateLightTrigger(0f));
+        StartCoroutine(UpdateLightTrigger(3f));
     }
 
     private void Update()

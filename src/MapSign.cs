@@ -60,7 +60,7 @@ public class MapSign : MonoBehaviour {
         Sequence seq = DOTween.Sequence();
         // With offsetScale -1 the marker is mirrored on x, so it faces the way it walks.
         seq.Append(transform.DOScale(new Vector3(1 * offsetScale, 1, 0), 1));
-        seq.Join(transform.DOLocalMove(destTF.localPosition, 5, false)).SetEase(Ease.Linear).SetDelay(1);
+        seq.Join(transform.DOLocalMove(destTF.localPosition, 5, false).SetEase(Ease.Linear).SetDelay(1));
         seq.Append(transform.DOScale(0, 1));
 
         seq.Play();

@@ -177,9 +177,13 @@ public class MenuController : BaseView
 
     public void SetSwitchMenuActive(bool show)
     {
-        // Hides and resets the switch button whatever the value of show.
-        btnSwitch.gameObject.SetActive(false);
+        // Hides and resets the switch button, or shows it at the X of -50 the slide-in ends at.
+        btnSwitch.gameObject.SetActive(show);
         btnSwitch.transform.localPosition = switchPos;
+        if (show)
+        {
+            btnSwitch.GetComponent<RectTransform>().anchoredPosition = new Vector3(-50, switchPos.y, 1);
+        }
     }
 
     public void ShowSwitchMenu(float delay = 0f)

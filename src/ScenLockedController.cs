@@ -73,6 +73,12 @@ public class ScenLockedController : MonoBehaviour
         {
             // Hide path starts from the half-opaque mask and fades it out.
             mask.color = new Color(0f, 0f, 0f, 0.5f);
+            // The pulse would scale the hidden lock back up; the show path starts a new one.
+            if (m_yoyoTween != null)
+            {
+                m_yoyoTween.Kill();
+                m_yoyoTween = null;
+            }
             lockBtn.Find("Image").localScale = Vector3.zero;
             lockBtn.GetComponent<UITouchScale>().enabled = false;
             mapBtn.localScale = Vector3.zero;

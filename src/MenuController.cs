@@ -182,7 +182,7 @@ public class MenuController : BaseView
         btnSwitch.transform.localPosition = switchPos;
         if (show)
         {
-            btnSwitch.GetComponent<RectTransform>().anchoredPosition = new Vector3(-50, switchPos.y, 1);
+            btnSwitch.GetComponent<RectTransform>().DOAnchorPosX(-50, 0);
         }
     }
 

@@ -341,8 +341,9 @@ public class GroundScroll : MonoBehaviour
                 m_bgPosIndex = i;
 
                 int totalIndex = m_blocks.Length;
-                // Sort indexes rotate so the block under x gets totalIndex/2: with 4 blocks and i
-                // = 1, block j gets (j - 1) wrapped, so block 1 gets 0 rather than 2.
+                // Sort indexes rotate so block (totalIndex - i) wrapped gets totalIndex/2: x is the
+                // container's own offset, so the view sees the point at -x, over that block. With 4
+                // blocks and i = 1, block j gets (j - 1) wrapped, so block 3 gets 2.
                 int centerIndex = i - totalIndex / 2;
 
                 int newIndex;
